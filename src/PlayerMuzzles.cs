@@ -1,0 +1,120 @@
+using System.Collections;
+using SBS.Core;
+using UnityEngine;
+
+[AddComponentMenu("Zero Gravity/Weapons/PlayerMuzzles")]
+public class PlayerMuzzles : MonoBehaviour
+{
+	public GameObject MuzzleRight;
+	public GameObject MuzzleLeft;
+	
+	public float muzzleTime;
+
+	protected bool canShoot = true;
+
+	enum MuzzleSide
+	{
+		Right = 0,
+		Left = 1
+	}
+	
+	private ParticleSystem[] muzzleParticles;
+	
+	private MuzzleSide lastSide;
+	
+	private bool shouldAlternateSides;
+	
+	/// <summary>
+	/// Ensures both muzzle objects are active and hold a particle system, then starts with both
+	/// stopped.
+	/// </summary>
+	void Awake ()
+	{
+		canShoot = true;
+
+		Asserts.Assert(MuzzleRight != null, "PlayerMuzzles - Could not find Right Muzzle GameObject.");
+		Asserts.Assert(MuzzleLeft != null, "PlayerMuzzles - Could not find Left Muzzle GameObject.");
+
+		if (!MuzzleRight.active)
+		{
+			MuzzleRight.SetActiveRecursively(true);
+		}
+
+		if (!MuzzleLeft.active)
+		{
+			MuzzleLeft.SetActiveRecursively(true);
+		}
+		
+		ParticleSystem rightPS = MuzzleRight.GetComponent<ParticleSystem>();
+		Asserts.Assert(rightPS != null, "PlayerMuzzles - Could not find ParticleSystem component on Right Muzzle GameObject.");
+		ParticleSystem leftPS = MuzzleLeft.GetComponent<ParticleSystem>();
+		Asserts.Assert(leftPS != null, "PlayerMuzzles - Could not find ParticleSystem component on Left Muzzle GameObject.");
+		
+		muzzleParticles = new ParticleSystem[2];
+		// Array order must match the MuzzleSide values: Right is 0, Left is 1.
+		muzzleParticles[0] = rightPS;
+		muzzleParticles[1] = leftPS;
+		
+		StopBothMuzzles();
+		
+		lastSide = MuzzleSide.Right;
+		
+		shouldAlternateSides = true;
+	}
+	
+	void OnIngameStarted ()
+	{
+		canShoot = true;
+	}
+	
+	void OnFinished ()
+	{
+		Debug.Log ("PlayerMuzzles.OnFinished");
+		canShoot = false;
+		StopBothMuzzles ();
+	}
+
+	void StopBothMuzzles()
+	{
+		muzzleParticles[0].Stop(true);
+		muzzleParticles[1].Stop(true);
+	}
+
+	void TriggerShot ()
+	{	
+		if (!canShoot)
+		{
+			return;
+		}
+		
+		// Both muzzles fire on each shot; lastSide is toggled but not used for which one plays.
+		StartCoroutine(MuzzleActivationCoroutine(MuzzleSide.Left));
+		StartCoroutine(MuzzleActivationCoroutine(MuzzleSide.Right));
+		
+		if (shouldAlternateSides)
+		{
+			NextSide();
+		}
+	}
+	
+	IEnumerator MuzzleActivationCoroutine (MuzzleSide side)
+	{
+		muzzleParticles[(int)side].Play(true);
+		// Each shot starts its own coroutine, so an earlier one can stop a muzzle started by a
+		// later shot when shots come faster than muzzleTime.
+		yield return new WaitForSeconds(muzzleTime);
+		muzzleParticles[(int)side].Stop(true);
+	}
+
+	void NextSide ()
+	{
+		if (lastSide == MuzzleSide.Right)
+		{
+			lastSide = MuzzleSide.Left;
+		}
+		else
+		{
+			lastSide = MuzzleSide.Right;
+		}
+	}
+}

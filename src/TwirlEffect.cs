@@ -1,0 +1,17 @@
+using UnityEngine;
+#pragma warning disable 0108
+
+[ExecuteInEditMode]
+[AddComponentMenu("Image Effects/Twirl")]
+public class TwirlEffect : ImageEffectBase
+{
+	public Vector2 radius = new Vector2(0.3f, 0.3f);
+	public float angle = 50;
+	public Vector2 center = new Vector2(0.5f, 0.5f);
+	
+	// Called by the camera to apply the image effect
+	void OnRenderImage (RenderTexture source, RenderTexture destination) {
+		// Twirl and vortex share this helper; their defaults differ only in radius.
+		ImageEffects.RenderDistortion (material, source, destination, angle, center, radius);
+	}
+}
