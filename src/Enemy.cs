@@ -218,7 +218,7 @@ public class Enemy : MonoBehaviour
     {
         gameManager.SendMessage("EnemyKilled", new EnemyDatas(enemyClass, cameraRef.WorldToScreenPoint(gameObject.transform.position)));
         soundsManager.SendMessage("PlayEffectSound", new ZG_SoundsManager.EffectData(gameObject.transform.position, ZG_SoundsManager.EffectType.explosion));
-        EffectsManager.Instance.RequestEffect(transform, Vector3.zero, EffectsManager.EffectType.EnemyExplosion);
+        EffectsManager.Instance.RequestEffect(transform, Vector3.zero, EffectsManager.EffectType.EnemyExplosion, false);
         FollowCharacter.ShakeData data = new FollowCharacter.ShakeData(0.3f, 0.3f, 0.0f);
         cameraRef.SendMessage("StartShakeCamera", data);
 

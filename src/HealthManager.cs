@@ -2,11 +2,6 @@ using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
 using pumpkin.text;
-using pumpkin.media;
-using pumpkin.debug;
-using pumpkin.scenes;
-using pumpkin.tweening;
-using pumpkin.managers;
 
 
 public class HealthManager : MonoBehaviour {

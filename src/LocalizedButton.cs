@@ -1,5 +1,4 @@
 using UnityEngine;
-using LMStudio;
 using pumpkin.display;
 using pumpkin.text;
 using pumpkin.events;

@@ -22,7 +22,8 @@ public class ZG_GameManager : MonoBehaviour
 		None = 0,
 		Timeout,
 		NoEnergy,
-		Finished
+		Finished,
+		DieVictory
 	}
 
 	public GameStates GameState
@@ -510,7 +511,7 @@ public class ZG_GameManager : MonoBehaviour
 
 		if ( gameOverType == GameOverTypes.None )
 		{
-			ZG_CameraManager.CameraState camState = cameraManager.CamState;
+			ZG_CameraManager.CamStates camState = cameraManager.CamState;
 		}
 
 // HAPPY SAD WORKFLOW

@@ -452,8 +452,8 @@ public class ZG_SoundsManager : MonoBehaviour
 				this.fadeOutSuperRunAnimation = false;
 			}
 		}
-		ZG_GameManager.State gameState = this.gameManager.GameState;
-		if (gameState == ZG_GameManager.State.GameOver)
+		ZG_GameManager.GameStates gameState = this.gameManager.GameState;
+		if (gameState == ZG_GameManager.GameStates.HappySad)
 		{
 			return;
 		}

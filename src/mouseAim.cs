@@ -150,6 +150,11 @@ public class MouseAim : MonoBehaviour
 
 	}
 
+	private void Update()
+	{
+		AimUpdate();
+	}
+
 	private void AimUpdate()
 	{
 		// While aiming is disabled lastAim keeps its last result.
