@@ -92,6 +92,8 @@ public static class Scenes
 
 		GameObject holder = Obj("Managers", null, null, Vector3.zero);
 		holder.AddComponent<ManagersHolder>();
+		// Master time moves first, so every script reads this frame's time.
+		Obj("TimeManager", holder, null, Vector3.zero).AddComponent<TimeManager>();
 		uiCamera.transform.parent = holder.transform;
 
 		GameObject inter = Obj("Interface", holder, "Interface", Vector3.zero);
@@ -144,7 +146,6 @@ public static class Scenes
 		sounds.explosions = new AudioClip[] { Clip("explosion_1", 1.5f), Clip("explosion_2", 1.5f) };
 
 		Obj("SoundsManager", holder, null, Vector3.zero).AddComponent<SoundsManager>().musicClip = offgameSounds.music;
-		Obj("TimeManager", holder, null, Vector3.zero).AddComponent<TimeManager>();
 
 		Obj("Main Camera", null, "MainCamera", new Vector3(0f, 0f, -10f)).AddComponent<Camera>();
 		Obj("ManagersAdder", null, null, Vector3.zero).AddComponent<ManagersAdder>();
