@@ -275,7 +275,8 @@ public static class Scenes
 	}
 
 	// An enemy template: the tagged root with its scripts, the hull collider on a child (aiming reports the parent),
-	// one burst origin a gun, the idle animation.
+	// one burst origin a gun, on the nose (local +z, which faces the player once set up) clear of the hull so its line
+	// of fire is free, the idle animation.
 	static GameObject Enemy(string tag, int guns)
 	{
 		GameObject enemy = Prefab(Obj(tag, null, tag, Vector3.zero));
@@ -293,7 +294,7 @@ public static class Scenes
 		shoot.burstOrigins = new List<Transform>();
 		for (int i = 0; i < guns; i++)
 		{
-			shoot.burstOrigins.Add(Obj("Beam" + i, enemy, null, new Vector3(i == 0 ? -0.5f : 0.5f, 0f, -1f)).transform);
+			shoot.burstOrigins.Add(Obj("Beam" + i, enemy, null, new Vector3(i == 0 ? -0.5f : 0.5f, 0f, 1.5f)).transform);
 		}
 		shoot.shotsDeltaTime = 0.3f;
 		shoot.afterBurstReloadTime = 2f;

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Reads the player's controls while gameplay runs and nothing is paused: mouse button 0 fires
-/// while held, space drops a bomb, the left and right arrow keys turn.
+/// while held, space drops a bomb, the left and right arrow keys turn; the interface's crosshair
+/// shows whether the aim is on an enemy.
 /// </summary>
 public class PlayerInputs : MonoBehaviour
 {
@@ -15,6 +16,7 @@ public class PlayerInputs : MonoBehaviour
 	protected ZG_GameManager gameManager;
 	protected ZG_Interface interfaces;
 	protected PlayerKinematics kinematics;
+	protected MouseAim mouseAim;
 
 	public bool IsShooting
 	{
@@ -26,6 +28,7 @@ public class PlayerInputs : MonoBehaviour
 		gameManager = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<ZG_GameManager>();
 		interfaces = GameObject.FindGameObjectWithTag("Interface").GetComponent<ZG_Interface>();
 		kinematics = gameObject.GetComponent<PlayerKinematics>();
+		mouseAim = gameObject.GetComponent<MouseAim>();
 	}
 
 	/// <summary>
@@ -56,6 +59,9 @@ public class PlayerInputs : MonoBehaviour
 			}
 			return;
 		}
+
+		// The crosshair is red while the aim is on an enemy.
+		interfaces.SendMessage("CrosshairOnEnemy", mouseAim.GetLastAim().IsAimingAtEnemy());
 
 		if (!isShooting && !waitForRelease && Input.GetMouseButtonDown(MOUSE_LEFT))
 		{

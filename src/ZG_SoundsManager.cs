@@ -394,6 +394,8 @@ public class ZG_SoundsManager : MonoBehaviour
 			// position.
 			this.effectSounds[j] = new GameObject();
 			this.effectSounds[j].name = "EffectSound" + j.ToString();
+			// Kept across level loads with the manager, as the effect and bullet pools are.
+			UnityEngine.Object.DontDestroyOnLoad(this.effectSounds[j]);
 			this.effectSources[j] = this.effectSounds[j].AddComponent<AudioSource>();
 			this.effectSources[j].volume = 1f;
 			this.effectSources[j].playOnAwake = false;

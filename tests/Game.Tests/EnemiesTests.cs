@@ -1,0 +1,317 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using pumpkin.display;
+using pumpkin.swf;
+using UnityEngine;
+using Xunit;
+
+// [enemies]: spawning, flight, fire, damage, death and escape. Spawners stand at z 100, 200, 300 (x -3, 3, -3); each
+// makes its enemy at its spawn point 20 further and 8 up, bound for the waypoint at the spawner's place, 2 up.
+// Level 1 holds small drones, level 2 a two-gun turret first, level 5 a kamikaze first.
+public class EnemiesTests
+{
+	const string Level1 = "frames 5\nclick btPlaySP\nwait 3\nkey space\nkey space\n";
+	const string Continue = "frames 5\nclick btContinueSP\nwait 3\nkey space\n";
+
+	static string[] Level(int level)
+	{
+		string file = Path.GetTempFileName();
+		File.WriteAllText(file, "cl=" + (level - 1) + "\n");
+		return new string[] { "--prefs", file };
+	}
+
+	static StringWriter Listen()
+	{
+		Engine.Log = new StringWriter();
+		return (StringWriter)Engine.Log;
+	}
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+		{
+			Engine.Step(Program.Step);
+		}
+	}
+
+	static int Count(object log, string line)
+	{
+		return Regex.Matches(log.ToString(), Regex.Escape(line)).Count;
+	}
+
+	static Transform Player { get { return GameObject.FindGameObjectWithTag("Player").transform; } }
+	static Enemy[] Enemies { get { return GameObject.Find("EnemyManager").GetComponentsInChildren<Enemy>(true); } }
+	static Enemy First { get { return Enemies[0]; } }
+	static ZG_GameManager Game { get { return GameObject.FindGameObjectWithTag("GameManagers").GetComponent<ZG_GameManager>(); } }
+	static Animation Model(Enemy enemy) { return enemy.gameObject.GetComponentInChildren<Animation>(); }
+
+	static DisplayObject Find(DisplayObjectContainer parent, string name)
+	{
+		DisplayObject found = null;
+		for (int i = 0; i < parent.numChildren && found == null; i++)
+		{
+			DisplayObject child = parent.getChildAt(i);
+			found = child.name == name ? child : child is DisplayObjectContainer ? Find((DisplayObjectContainer)child, name) : null;
+		}
+		return found;
+	}
+
+	[Fact]
+	public void SpawnedOnceThenFlownByClass()
+	{
+		// Level 5: the kamikaze is made when the player comes within 80 of its spawner.
+		Play.Run(Continue + "wait 2.5\n", Level(5));
+		Assert.Empty(Enemies);
+		StringWriter log = Listen();
+		while (Enemies.Length == 0)
+		{
+			Frames(1);
+		}
+		Assert.True(100f - Player.position.z < 80f);
+		Enemy kamikaze = First;
+		Assert.True((kamikaze.transform.position - new Vector3(-3f, 8f, 120f)).magnitude < 1f);
+
+		// To the waypoint, where it stops and spins up for 0.4 s with its pass sound, then dives at the player.
+		while (!Model(kamikaze).isPlaying)
+		{
+			Frames(1);
+		}
+		Vector3 stop = kamikaze.transform.position;
+		Frames(11);
+		Assert.Equal(stop, kamikaze.transform.position);
+		Assert.Equal(1, Count(log, "[sound] kamikaze_pass"));
+		foreach (AnimationState state in Model(kamikaze))
+		{
+			Assert.True(state.speed > 4f);
+		}
+		Frames(10);
+		Assert.True(kamikaze.transform.position.z < stop.z - 1f);
+
+		// The small drone of the second spawner keeps 40 ahead of the player; the first spawner made nothing more.
+		Frames(150);
+		Assert.Equal(2, Enemies.Length);
+		Assert.Equal(2, Count(log, "[sound] enemy_entering"));
+		Transform drone = Enemies[1].transform;
+		float ahead = drone.position.z - Player.position.z;
+		Frames(30);
+		Assert.Equal(ahead, drone.position.z - Player.position.z, 1);
+	}
+
+	// Each frame for that long: the enemy's shots as "gun@frame", with the bullets they sent.
+	static List<string> Shots(Enemy enemy, int frames, List<GameObject> bullets)
+	{
+		List<Transform> guns = enemy.GetComponent<EnemyShootBehaviour>().burstOrigins;
+		StringWriter log = Listen();
+		List<string> shots = new List<string>();
+		for (int frame = 0; frame < frames; frame++)
+		{
+			int before = Count(log, "[sound] enemy_shot");
+			Frames(1);
+			if (Count(log, "[sound] enemy_shot") > before)
+			{
+				int gun = guns[0].gameObject.active ? 0 : 1;
+				Assert.False(guns[1 - gun].gameObject.active);
+				GameObject bullet = GameObject.Find("Bullet_" + bullets.Count);
+				Vector3 target = Player.position + new Vector3(0f, 0f, 20f);
+				Assert.True(Vector3.Dot(bullet.transform.forward, (target - bullet.transform.position).normalized) > 0.99f);
+				bullets.Add(bullet);
+				shots.Add(gun + "@" + frame);
+			}
+		}
+		return shots;
+	}
+
+	[Fact]
+	public void BurstsOfFireAtThePlayer()
+	{
+		// Level 6 opens with a two-gun medium drone that keeps ahead of the player.
+		Play.Run(Continue + "wait 5.5\n", Level(6));
+		List<GameObject> bullets = new List<GameObject>();
+		List<string> shots = Shots(First, 150, bullets);
+		// Guns in order, 0.3 s apart; after the burst 2 s of reloading, then the next burst from the first gun again.
+		Assert.Equal(new string[] { "0@13", "1@23", "0@94", "1@104" }, shots.ToArray());
+		Assert.Equal(bullets[0], BulletManager.Instance.GetUnusedEnemyBullet());
+
+		// Level 2: the turret stays where it was made and holds its fire once the player is within 20 of it.
+		Play.Run(Continue + "wait 3.5\n", Level(2));
+		Enemy turret = First;
+		Vector3 place = turret.transform.position;
+		shots = Shots(turret, 150, new List<GameObject>());
+		Assert.Equal(new string[] { "0@21", "1@31" }, shots.ToArray());
+		Assert.True(Player.position.z > 100f);
+		Assert.Equal(place, turret.transform.position);
+	}
+
+	[Fact]
+	public void HitFlashesAndDeathScores()
+	{
+		string output = Play.Run(Level1 + "wait 5\nmouse 367 328\nframes 2\ndown\nup\n");
+		Assert.Equal(1, Count(output, "[sound] enemy_hit"));
+		Enemy drone = First;
+		Material hull = drone.transform.GetChild(0).renderer.material;
+		StringWriter log = Listen();
+		// The hit came two frames ago: red from 0.25 s after it, for 0.25 s, then white again.
+		Frames(5);
+		Assert.Equal(Color.white, hull.color);
+		Frames(2);
+		Assert.Equal(Color.red, hull.color);
+		Frames(8);
+		Assert.Equal(Color.white, hull.color);
+
+		ZG_GameManager game = Game;
+		int score = game.Score;
+		Camera camera = GameObject.FindGameObjectWithTag("MainCamera").camera;
+		Vector3 screen = camera.WorldToScreenPoint(drone.transform.position);
+		Engine.MouseDown();
+		while (drone.gameObject.active)
+		{
+			Frames(1);
+		}
+		Engine.MouseUp();
+		Assert.Equal(score + 200, game.Score);
+		Assert.Equal((int)screen.x, Find(MovieClipOverlayCameraBehaviour.instance.stage, "mcSvolazScoreFastClass").x, 0);
+		Assert.Equal(1, Count(log, "[sound] explosion_"));
+		GameObject explosion = GameObject.Find("EnemyExplosion_0");
+		Assert.True(explosion.GetComponentInChildren<ParticleSystem>().isPlaying);
+		Assert.Equal(drone.transform.position, explosion.transform.position);
+		float shake = 0f;
+		for (int i = 0; i < 5; i++)
+		{
+			Frames(1);
+			Vector3 off = camera.transform.position - Player.position;
+			shake = Mathf.Max(shake, new Vector3(off.x, off.y - 2f, 0f).magnitude);
+		}
+		Assert.True(shake > 0.05f);
+		Frames(30);
+		Assert.Equal(score + 200, game.Score);
+		Assert.False(drone.ImAlive);
+	}
+
+	[Fact]
+	public void DroneLeftBehindAliveEscapes()
+	{
+		string output = Play.Run(Level1 + "wait 14\n");
+		Assert.True(First.gameObject.active);
+		StringWriter log = Listen();
+		while (First.transform.position.z >= Player.position.z)
+		{
+			Frames(1);
+		}
+		Frames(1);
+		Assert.False(First.gameObject.active);
+		Assert.Contains("ACHIEVEMENTS FAILED DRONES", log.ToString());
+		Assert.DoesNotContain("explosion", output + log);
+	}
+
+	[Fact]
+	public void EmptyBulletPoolFiresNothing()
+	{
+		Play.Run(Continue + "wait 3.5\n", Level(2));
+		List<Vector3> parked = new List<Vector3>();
+		GameObject bullet;
+		while ((bullet = BulletManager.Instance.GetUnusedEnemyBullet()) != null)
+		{
+			parked.Add(bullet.transform.position);
+		}
+		StringWriter log = Listen();
+		Frames(90);
+		// Both steps of the burst went by (their shot sounds), no bullet flew, the turret reloads.
+		Assert.Equal(2, Count(log, "[sound] enemy_shot"));
+		for (int i = 0; i < parked.Count; i++)
+		{
+			Assert.Equal(parked[i], GameObject.Find("Bullet_" + i).transform.position);
+		}
+		Assert.DoesNotContain("[error]", log.ToString());
+	}
+
+	[Fact]
+	public void BlockedLineOfFireWaitsHalfASecond()
+	{
+		Play.Run(Continue + "wait 3.5\n", Level(2));
+		Transform gun = First.GetComponent<EnemyShootBehaviour>().burstOrigins[0];
+		GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		wall.transform.position = gun.position + new Vector3(0f, 0f, -2f);
+		// Its first shot is due at frame 21: blocked, it looks again 0.5 s later (frame 36), when the line is clear.
+		StringWriter log = Listen();
+		Frames(25);
+		Object.DestroyImmediate(wall);
+		Frames(9);
+		Assert.Equal(0, Count(log, "[sound] enemy_shot"));
+		Frames(6);
+		Assert.Equal(1, Count(log, "[sound] enemy_shot"));
+	}
+
+	[Fact]
+	public void BrakesToAStopAtTheWaypoint()
+	{
+		// Full speed (16) until within 7 of the waypoint, then slower each frame, stopping on it.
+		Play.Run(Level1 + "wait 3.2\n");
+		Enemy drone = First;
+		Vector3 waypoint = new Vector3(-3f, 2f, 100f);
+		Vector3 last = drone.transform.position;
+		float step = float.MaxValue;
+		while (true)
+		{
+			Frames(1);
+			if (Model(drone).isPlaying)
+			{
+				break;
+			}
+			float moved = (drone.transform.position - last).magnitude;
+			if ((waypoint - last).magnitude >= 7f)
+			{
+				Assert.Equal(16f * Program.Step, moved, 3);
+			}
+			Assert.True(moved <= step);
+			step = moved;
+			last = drone.transform.position;
+		}
+		Assert.True(step < 0.01f);
+		Assert.True((waypoint - drone.transform.position).magnitude < 0.3f);
+	}
+
+	[Fact]
+	public void KamikazeBeepsComeFasterDownToEveryFrame()
+	{
+		Play.Run(Level1 + "wait 1\n");
+		// A kamikaze bound for a waypoint it never reaches, far ahead: it beeps all the way.
+		Transform from = new GameObject("From").transform;
+		from.position = Player.position + new Vector3(0f, 0f, 300f);
+		Transform[] to = { new GameObject("To").transform };
+		to[0].position = from.position + new Vector3(0f, 0f, 300f);
+		GameObject.Find("EnemyManager").GetComponent<EnemyManager>().SpawnEnemy(EnemyManager.EnemyClasses.kamikaze, from, to, 16f, 8f, 1f);
+		StringWriter log = Listen();
+		List<int> beeps = new List<int>();
+		for (int frame = 0; frame < 180; frame++)
+		{
+			int before = Count(log, "kamikaze_beep");
+			Frames(1);
+			if (Count(log, "kamikaze_beep") > before)
+			{
+				beeps.Add(frame);
+			}
+		}
+		// 0.45 s, then 0.025 s less each time; at the 0.005 s floor one a frame.
+		Assert.Equal(13, beeps[0]);
+		for (int i = 2; i < beeps.Count; i++)
+		{
+			Assert.True(beeps[i] - beeps[i - 1] <= beeps[i - 1] - beeps[i - 2]);
+		}
+		Assert.Equal(beeps[beeps.Count - 10] + 9, beeps[beeps.Count - 1]);
+	}
+
+	[Fact]
+	public void ScorePerEnemyClass()
+	{
+		Play.Run(Level1 + "frames 1\n");
+		ZG_GameManager game = Game;
+		int[] values = { 200, 300, 400, 350, 450 };
+		for (int c = 0; c < values.Length; c++)
+		{
+			int score = game.Score;
+			game.SendMessage("EnemyKilled", new Enemy.EnemyDatas((EnemyManager.EnemyClasses)c, new Vector3(400f, 300f, 10f)));
+			Assert.Equal(score + values[c], game.Score);
+		}
+	}
+}
