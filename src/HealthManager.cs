@@ -60,9 +60,9 @@ public class HealthManager : MonoBehaviour {
         if(bonusType == Bonus.BonusTypes.energy) {
             healthValue += 25.0f;
             healthValue = Mathf.Clamp(healthValue,0.0f,maxHealthValue);
+            fakeHealthValue = healthValue;
             LevelRoot.Instance.BroadcastMessage("OnHealthChanged",healthValue / maxHealthValue,SendMessageOptions.DontRequireReceiver);
             LevelRoot.Instance.BroadcastMessage("OnSyncFakeToHealth",SendMessageOptions.DontRequireReceiver);
-            fakeHealthValue = healthValue;          
         }
     }
 

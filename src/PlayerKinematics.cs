@@ -97,10 +97,14 @@ public class PlayerKinematics : MonoBehaviour
 
 	/// <summary>
 	/// Steps the player's target offset one turnStep to the left or right and tells the player's
-	/// components (animations, boosters) with OnTurn.
+	/// components (animations, boosters) with OnTurn. Before the start animation sends
+	/// OnAccelerationStarted there is no turn: it would cut that animation short.
 	/// </summary>
 	public void Turn(bool left)
 	{
+		if (!accelerating)
+			return;
+
 		turnLeft = left;
 
 		float step = left ? -turnStep : turnStep;
