@@ -1,43 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 // [av]: music and sounds, the camera's states and shakes, the image effects, animation events.
 public class AvTests
 {
-	const string Level1 = "frames 5\nclick btPlaySP\nwait 3\nkey space\nkey space\n";
-	// The level the prefs file holds, from the start page's Continue.
-	const string Continue = "frames 5\nclick btContinueSP\nwait 3\nkey space\nkey space\n";
-
-	static string Prefs(string content)
-	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, content);
-		return file;
-	}
-
-	static StringWriter Listen()
-	{
-		StringWriter log = new StringWriter();
-		Engine.Log = log;
-		return log;
-	}
-
-	static void Frames(float seconds)
-	{
-		for (int i = Mathf.RoundToInt(seconds / Program.Step); i > 0; i--)
-		{
-			Engine.Step(Program.Step);
-		}
-	}
-
-	static int Count(string text, string line)
-	{
-		return Regex.Matches(text, Regex.Escape(line)).Count;
-	}
-
 	// The lines appear in this order; returns what follows the last one.
 	static string InOrder(string output, params string[] lines)
 	{
@@ -61,41 +29,41 @@ public class AvTests
 	public void MusicFollowsThePagesWithJinglesAtTheEnds()
 	{
 		// Dying in level 1, the retry page, then the menu: its music is already playing.
-		string output = Play.Run(Level1 + "wait 2\nsend Player OnNotifyHitHealthBar 100.0\nwait 6\nclick btMenu\nwait 1\n");
+		string output = Play.Run(Play.Level1 + "wait 2\nsend Player OnNotifyHitHealthBar 100.0\nwait 6\nclick btMenu\nwait 1\n");
 		string menu = InOrder(output, "[sound] interface_music", "[sound] stop interface_music", "[sound] ingame_music",
 			"[sound] sad_jingle", "[sound] stop ingame_music", "ON NEGATIVE REWARD ENTER", "[sound] interface_music");
 		Assert.Contains("STARTPAGE enter", menu);
 		Assert.DoesNotContain("interface_music", menu);
 
 		// Level 7 finished, its reward page, then the final page's end jingle followed by the menu music.
-		output = Play.Run(Continue + "wait 27\nclick btRewardContinue\nwait 3.9\n", "--prefs", Prefs("cl=6\n"));
+		output = Play.Run(Play.Continue + "wait 27\nclick btRewardContinue\nwait 3.9\n", "--prefs", Play.Prefs("cl=6\n"));
 		Assert.Equal("", InOrder(output, "[sound] ingame_music", "[sound] happy_jingle", "[sound] stop ingame_music",
 			"ON REWARD ENTER", "[sound] interface_music", "ON FINAL REWARD ENTER", "[sound] stop interface_music",
 			"[sound] end_game_jingle", "SAVE TOTAL SCORE0", "[page] SaveHighscore(1000)"));
-		StringWriter log = Listen();
-		Frames(0.2f);
+		StringWriter log = Play.Listen();
+		Play.Frames(0.2f);
 		Assert.Equal("[sound] interface_music\n", log.ToString());
 	}
 
 	[Fact]
 	public void FadesMoveAtTheirRatesStopAtTheirTargetsAndAboveOneRestore()
 	{
-		Play.Run(Level1);
+		Play.Run(Play.Level1);
 		// In game 1.5 a second, the menu's 1 a second; fading out stops at the first step past its target.
 		foreach (string manager in new string[] { "IngameSounds", "Interface" })
 		{
 			float rate = manager == "IngameSounds" ? 1.5f : 1f;
 			AudioSource music = Music(manager);
 			GameObject.Find(manager).SendMessage("FadeOutMusic", 0.3f);
-			Frames(0.2f);
+			Play.Frames(0.2f);
 			Assert.Equal(0.7f - 0.2f * rate, music.volume, 3);
-			Frames(1f);
+			Play.Frames(1f);
 			Assert.InRange(music.volume, 0.3f - rate * Program.Step, 0.3f);
 			GameObject.Find(manager).SendMessage("FadeInMusic", 0.5f);
-			Frames(0.5f);
+			Play.Frames(0.5f);
 			Assert.Equal(0.5f, music.volume);
 			GameObject.Find(manager).SendMessage("FadeInMusic", 2f);
-			Frames(0.5f);
+			Play.Frames(0.5f);
 			Assert.Equal(0.7f, music.volume);
 		}
 	}
@@ -103,13 +71,13 @@ public class AvTests
 	[Fact]
 	public void GameSoundsPlayForBonusesMissionsEnemiesAndThePlayer()
 	{
-		string output = Play.Run(Level1 + "key right\nwait 1.5\nkey right\nkey left\n");
+		string output = Play.Run(Play.Level1 + "key right\nwait 1.5\nkey right\nkey left\n");
 		// No turn before the ship flies.
-		Assert.Equal(2, Count(output, "[sound] rockets"));
+		Assert.Equal(2, Play.Count(output, "[sound] rockets"));
 		Assert.EndsWith("[sound] rockets\n[sound] rockets\n", output);
 
 		// Aim at each enemy on screen and fire at it: shots, hits, explosions where the enemies die.
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		Camera view = Camera.GetComponent<Camera>();
 		List<Vector3> deaths = new List<Vector3>();
 		Enemy target = null;
@@ -130,14 +98,14 @@ public class AvTests
 			{
 				if (target != null) Engine.MouseDown(); else Engine.MouseUp();
 			}
-			Frames(Program.Step);
+			Play.Frames(Program.Step);
 		}
 		Engine.MouseUp();
 		string sounds = log.ToString();
 
 		InOrder(sounds, "[sound] enemy_entering", "[sound] default_shot", "[sound] enemy_hit", "[sound] bonus_money", "[sound] bonus_weapon",
 			"[sound] powered_shot", "[sound] bonus_weapon", "[sound] laser", "[sound] side_mission_completed");
-		Assert.Equal(3, Count(sounds, "[sound] explosion_"));
+		Assert.Equal(3, Play.Count(sounds, "[sound] explosion_"));
 		Assert.Equal(3, deaths.Count);
 		// The pool's first free source took the last explosion, placed where that enemy died.
 		Assert.Equal(deaths[2], GameObject.Find("EffectSound0").transform.position);
@@ -148,10 +116,10 @@ public class AvTests
 		{
 			GameObject.Find("IngameSounds").SendMessage("PlayEffectSound", new ZG_SoundsManager.EffectData(Vector3.zero, ZG_SoundsManager.EffectType.explosion));
 		}
-		Assert.Equal(4, Count(log.ToString(), "[sound] explosion_"));
+		Assert.Equal(4, Play.Count(log.ToString(), "[sound] explosion_"));
 
 		// Kamikaze drones beep as they come, then pass (the mission to blow them all up fails); a drone shoots.
-		output = Play.Run(Continue + "wait 12\n", "--prefs", Prefs("cl=4\n"));
+		output = Play.Run(Play.Continue + "wait 12\n", "--prefs", Play.Prefs("cl=4\n"));
 		System.Console.WriteLine("OUT5: " + output);
 		InOrder(output, "[sound] enemy_entering", "[sound] kamikaze_beep", "[sound] kamikaze_beep", "[sound] kamikaze_pass",
 			"[sound] side_mission_failed", "[sound] enemy_shot");
@@ -160,7 +128,7 @@ public class AvTests
 	[Fact]
 	public void AnimationEventsPlayEmittersAndClipsOnThePlayersSources()
 	{
-		string output = Play.Run(Level1 + "send Player PlayRandomClip\nsend Player PlayRandomClip\nsend Player PlayRandomClip\n"
+		string output = Play.Run(Play.Level1 + "send Player PlayRandomClip\nsend Player PlayRandomClip\nsend Player PlayRandomClip\n"
 			+ "send Player PlaySingleClip\nwait 1\nsend Player PlaySound 1\nsend Player PlaySourceSound 1,0\nsend Player PlayEmitter Sparks\n");
 		AnimEvents events = GameObject.Find("Player").GetComponent<AnimEvents>();
 		Assert.True(events.emitters[0].isPlaying);
@@ -168,7 +136,7 @@ public class AvTests
 		// A random clip on each free source (the third finds none), both sources with clip 1, clip 0 on source 1.
 		Assert.Equal("", InOrder(output, "[sound] whoosh_1", "[sound] whoosh_2", "[sound] engine_burst", "[sound] whoosh_2",
 			"[sound] whoosh_2", "[sound] whoosh_1"));
-		Assert.Equal(5, Count(output, "[sound] whoosh_"));
+		Assert.Equal(5, Play.Count(output, "[sound] whoosh_"));
 		Assert.Equal("whoosh_2", events.audioSources[0].clip.name);
 		Assert.Equal("whoosh_1", events.audioSources[1].clip.name);
 		GameObject.Find("Player").SendMessage("OnReset");
@@ -178,7 +146,7 @@ public class AvTests
 	[Fact]
 	public void SourceSoundPartThatIsNoNumberReadsAsZero()
 	{
-		string output = Play.Run(Level1 + "send Player PlaySourceSound x,1\nsend Player PlaySourceSound 1,y\n");
+		string output = Play.Run(Play.Level1 + "send Player PlaySourceSound x,1\nsend Player PlaySourceSound 1,y\n");
 		AnimEvents events = GameObject.Find("Player").GetComponent<AnimEvents>();
 		Assert.EndsWith("[sound] whoosh_2\n[sound] whoosh_1\n", output);
 		Assert.Equal("whoosh_2", events.audioSources[0].clip.name);
@@ -189,7 +157,7 @@ public class AvTests
 	[Fact]
 	public void ImageEffectsRenderEachFrameThroughTheirMaterials()
 	{
-		Play.Run(Level1 + "frames 1\n");
+		Play.Run(Play.Level1 + "frames 1\n");
 		Assert.Equal(3, Graphics.frameBlits.Count);
 		Assert.Equal("Hidden/Sepiatone Effect", Graphics.frameBlits[0].material.shader.name);
 		Assert.Equal("Hidden/Twirl Effect", Graphics.frameBlits[1].material.shader.name);
@@ -208,7 +176,7 @@ public class AvTests
 		GameObject other = new GameObject("EffectCamera");
 		other.AddComponent<Camera>();
 		VortexEffect bare = other.AddComponent<VortexEffect>();
-		Frames(Program.Step);
+		Play.Frames(Program.Step);
 		Assert.False(bare.enabled);
 		Assert.Equal(3, Graphics.frameBlits.Count);
 		Assert.Equal(-1f, ((Matrix4x4)Graphics.frameBlits[1].values["_RotationMatrix"]).m10, 4);
@@ -225,7 +193,7 @@ public class AvTests
 		string shown = "";
 		for (int i = 0; i < 450; i++)
 		{
-			Frames(Program.Step);
+			Play.Frames(Program.Step);
 			foreach (AnimationState clip in slides)
 			{
 				string number = clip.name.Substring(clip.name.Length - 1);
@@ -239,23 +207,23 @@ public class AvTests
 		Assert.True(shown.Length >= 5 && ("1234123412341234" + "|2143214321432143" + "|3423342334233423").Contains(shown), shown);
 
 		// Play: the camera follows; a shot shakes it, and the shake dies out.
-		Play.Run(Level1 + "wait 2\n");
+		Play.Run(Play.Level1 + "wait 2\n");
 		Assert.Equal(ZG_CameraManager.CamStates.follow, CamState);
 		Assert.Equal(new Vector3(0f, 2f, -8f), Camera.position - GameObject.Find("Player").transform.position);
 		Engine.MouseDown();
-		Frames(2f * Program.Step);
+		Play.Frames(2f * Program.Step);
 		Engine.MouseUp();
 		Assert.NotEqual(2f, Camera.position.y);
-		Frames(1f);
+		Play.Frames(1f);
 		Assert.Equal(2f, Camera.position.y);
 
 		// The finished level: fade out after 2 s, back to the offgame pages after 4 s.
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		List<string> frames = new List<string>();
 		for (int i = 0; i < 30 * 25; i++)
 		{
 			int before = log.ToString().Length;
-			Frames(Program.Step);
+			Play.Frames(Program.Step);
 			frames.Add(log.ToString().Substring(before));
 		}
 		int finished = frames.FindIndex(f => f.Contains("[sound] happy_jingle"));

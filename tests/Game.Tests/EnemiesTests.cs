@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text.RegularExpressions;
 using pumpkin.display;
 using pumpkin.swf;
 using UnityEngine;
@@ -11,7 +10,6 @@ using Xunit;
 // Level 1 holds small drones, level 2 a two-gun turret first, level 5 a kamikaze first.
 public class EnemiesTests
 {
-	const string Level1 = "frames 5\nclick btPlaySP\nwait 3\nkey space\nkey space\n";
 	const string Continue = "frames 5\nclick btContinueSP\nwait 3\nkey space\n";
 
 	static string[] Level(int level)
@@ -19,25 +17,6 @@ public class EnemiesTests
 		string file = Path.GetTempFileName();
 		File.WriteAllText(file, "cl=" + (level - 1) + "\n");
 		return new string[] { "--prefs", file };
-	}
-
-	static StringWriter Listen()
-	{
-		Engine.Log = new StringWriter();
-		return (StringWriter)Engine.Log;
-	}
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++)
-		{
-			Engine.Step(Program.Step);
-		}
-	}
-
-	static int Count(object log, string line)
-	{
-		return Regex.Matches(log.ToString(), Regex.Escape(line)).Count;
 	}
 
 	static Transform Player { get { return GameObject.FindGameObjectWithTag("Player").transform; } }
@@ -63,10 +42,10 @@ public class EnemiesTests
 		// Level 5: the kamikaze is made when the player comes within 80 of its spawner.
 		Play.Run(Continue + "wait 2.5\n", Level(5));
 		Assert.Empty(Enemies);
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		while (Enemies.Length == 0)
 		{
-			Frames(1);
+			Play.Steps(1);
 		}
 		Assert.True(100f - Player.position.z < 80f);
 		Enemy kamikaze = First;
@@ -75,26 +54,26 @@ public class EnemiesTests
 		// To the waypoint, where it stops and spins up for 0.4 s with its pass sound, then dives at the player.
 		while (!Model(kamikaze).isPlaying)
 		{
-			Frames(1);
+			Play.Steps(1);
 		}
 		Vector3 stop = kamikaze.transform.position;
-		Frames(11);
+		Play.Steps(11);
 		Assert.Equal(stop, kamikaze.transform.position);
-		Assert.Equal(1, Count(log, "[sound] kamikaze_pass"));
+		Assert.Equal(1, Play.Count(log, "[sound] kamikaze_pass"));
 		foreach (AnimationState state in Model(kamikaze))
 		{
 			Assert.True(state.speed > 4f);
 		}
-		Frames(10);
+		Play.Steps(10);
 		Assert.True(kamikaze.transform.position.z < stop.z - 1f);
 
 		// The small drone of the second spawner keeps 40 ahead of the player; the first spawner made nothing more.
-		Frames(150);
+		Play.Steps(150);
 		Assert.Equal(2, Enemies.Length);
-		Assert.Equal(2, Count(log, "[sound] enemy_entering"));
+		Assert.Equal(2, Play.Count(log, "[sound] enemy_entering"));
 		Transform drone = Enemies[1].transform;
 		float ahead = drone.position.z - Player.position.z;
-		Frames(30);
+		Play.Steps(30);
 		Assert.Equal(ahead, drone.position.z - Player.position.z, 1);
 	}
 
@@ -102,13 +81,13 @@ public class EnemiesTests
 	static List<string> Shots(Enemy enemy, int frames, List<GameObject> bullets)
 	{
 		List<Transform> guns = enemy.GetComponent<EnemyShootBehaviour>().burstOrigins;
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		List<string> shots = new List<string>();
 		for (int frame = 0; frame < frames; frame++)
 		{
-			int before = Count(log, "[sound] enemy_shot");
-			Frames(1);
-			if (Count(log, "[sound] enemy_shot") > before)
+			int before = Play.Count(log, "[sound] enemy_shot");
+			Play.Steps(1);
+			if (Play.Count(log, "[sound] enemy_shot") > before)
 			{
 				int gun = guns[0].gameObject.active ? 0 : 1;
 				Assert.False(guns[1 - gun].gameObject.active);
@@ -146,17 +125,17 @@ public class EnemiesTests
 	[Fact]
 	public void HitFlashesAndDeathScores()
 	{
-		string output = Play.Run(Level1 + "wait 5\nmouse 367 328\nframes 2\ndown\nup\n");
-		Assert.Equal(1, Count(output, "[sound] enemy_hit"));
+		string output = Play.Run(Play.Level1 + "wait 5\nmouse 367 328\nframes 2\ndown\nup\n");
+		Assert.Equal(1, Play.Count(output, "[sound] enemy_hit"));
 		Enemy drone = First;
 		Material hull = drone.transform.GetChild(0).renderer.material;
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		// The hit came two frames ago: red from 0.25 s after it, for 0.25 s, then white again.
-		Frames(5);
+		Play.Steps(5);
 		Assert.Equal(Color.white, hull.color);
-		Frames(2);
+		Play.Steps(2);
 		Assert.Equal(Color.red, hull.color);
-		Frames(8);
+		Play.Steps(8);
 		Assert.Equal(Color.white, hull.color);
 
 		ZG_GameManager game = Game;
@@ -166,24 +145,24 @@ public class EnemiesTests
 		Engine.MouseDown();
 		while (drone.gameObject.active)
 		{
-			Frames(1);
+			Play.Steps(1);
 		}
 		Engine.MouseUp();
 		Assert.Equal(score + 200, game.Score);
 		Assert.Equal((int)screen.x, Find(MovieClipOverlayCameraBehaviour.instance.stage, "mcSvolazScoreFastClass").x, 0);
-		Assert.Equal(1, Count(log, "[sound] explosion_"));
+		Assert.Equal(1, Play.Count(log, "[sound] explosion_"));
 		GameObject explosion = GameObject.Find("EnemyExplosion_0");
 		Assert.True(explosion.GetComponentInChildren<ParticleSystem>().isPlaying);
 		Assert.Equal(drone.transform.position, explosion.transform.position);
 		float shake = 0f;
 		for (int i = 0; i < 5; i++)
 		{
-			Frames(1);
+			Play.Steps(1);
 			Vector3 off = camera.transform.position - Player.position;
 			shake = Mathf.Max(shake, new Vector3(off.x, off.y - 2f, 0f).magnitude);
 		}
 		Assert.True(shake > 0.05f);
-		Frames(30);
+		Play.Steps(30);
 		Assert.Equal(score + 200, game.Score);
 		Assert.False(drone.ImAlive);
 	}
@@ -191,14 +170,14 @@ public class EnemiesTests
 	[Fact]
 	public void DroneLeftBehindAliveEscapes()
 	{
-		string output = Play.Run(Level1 + "wait 14\n");
+		string output = Play.Run(Play.Level1 + "wait 14\n");
 		Assert.True(First.gameObject.active);
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		while (First.transform.position.z >= Player.position.z)
 		{
-			Frames(1);
+			Play.Steps(1);
 		}
-		Frames(1);
+		Play.Steps(1);
 		Assert.False(First.gameObject.active);
 		Assert.Contains("ACHIEVEMENTS FAILED DRONES", log.ToString());
 		Assert.DoesNotContain("explosion", output + log);
@@ -214,10 +193,10 @@ public class EnemiesTests
 		{
 			parked.Add(bullet.transform.position);
 		}
-		StringWriter log = Listen();
-		Frames(90);
+		StringWriter log = Play.Listen();
+		Play.Steps(90);
 		// Both steps of the burst went by (their shot sounds), no bullet flew, the turret reloads.
-		Assert.Equal(2, Count(log, "[sound] enemy_shot"));
+		Assert.Equal(2, Play.Count(log, "[sound] enemy_shot"));
 		for (int i = 0; i < parked.Count; i++)
 		{
 			Assert.Equal(parked[i], GameObject.Find("Bullet_" + i).transform.position);
@@ -233,27 +212,27 @@ public class EnemiesTests
 		GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
 		wall.transform.position = gun.position + new Vector3(0f, 0f, -2f);
 		// Its first shot is due at frame 21: blocked, it looks again 0.5 s later (frame 36), when the line is clear.
-		StringWriter log = Listen();
-		Frames(25);
+		StringWriter log = Play.Listen();
+		Play.Steps(25);
 		Object.DestroyImmediate(wall);
-		Frames(9);
-		Assert.Equal(0, Count(log, "[sound] enemy_shot"));
-		Frames(6);
-		Assert.Equal(1, Count(log, "[sound] enemy_shot"));
+		Play.Steps(9);
+		Assert.Equal(0, Play.Count(log, "[sound] enemy_shot"));
+		Play.Steps(6);
+		Assert.Equal(1, Play.Count(log, "[sound] enemy_shot"));
 	}
 
 	[Fact]
 	public void BrakesToAStopAtTheWaypoint()
 	{
 		// Full speed (16) until within 7 of the waypoint, then slower each frame, stopping on it.
-		Play.Run(Level1 + "wait 3.2\n");
+		Play.Run(Play.Level1 + "wait 3.2\n");
 		Enemy drone = First;
 		Vector3 waypoint = new Vector3(-3f, 2f, 100f);
 		Vector3 last = drone.transform.position;
 		float step = float.MaxValue;
 		while (true)
 		{
-			Frames(1);
+			Play.Steps(1);
 			if (Model(drone).isPlaying)
 			{
 				break;
@@ -274,20 +253,20 @@ public class EnemiesTests
 	[Fact]
 	public void KamikazeBeepsComeFasterDownToEveryFrame()
 	{
-		Play.Run(Level1 + "wait 1\n");
+		Play.Run(Play.Level1 + "wait 1\n");
 		// A kamikaze bound for a waypoint it never reaches, far ahead: it beeps all the way.
 		Transform from = new GameObject("From").transform;
 		from.position = Player.position + new Vector3(0f, 0f, 300f);
 		Transform[] to = { new GameObject("To").transform };
 		to[0].position = from.position + new Vector3(0f, 0f, 300f);
 		GameObject.Find("EnemyManager").GetComponent<EnemyManager>().SpawnEnemy(EnemyManager.EnemyClasses.kamikaze, from, to, 16f, 8f, 1f);
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		List<int> beeps = new List<int>();
 		for (int frame = 0; frame < 180; frame++)
 		{
-			int before = Count(log, "kamikaze_beep");
-			Frames(1);
-			if (Count(log, "kamikaze_beep") > before)
+			int before = Play.Count(log, "kamikaze_beep");
+			Play.Steps(1);
+			if (Play.Count(log, "kamikaze_beep") > before)
 			{
 				beeps.Add(frame);
 			}
@@ -304,7 +283,7 @@ public class EnemiesTests
 	[Fact]
 	public void ScorePerEnemyClass()
 	{
-		Play.Run(Level1 + "frames 1\n");
+		Play.Run(Play.Level1 + "frames 1\n");
 		ZG_GameManager game = Game;
 		int[] values = { 200, 300, 400, 350, 450 };
 		for (int c = 0; c < values.Length; c++)

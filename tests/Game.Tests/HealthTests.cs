@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text.RegularExpressions;
 using pumpkin.display;
 using pumpkin.swf;
 using UnityEngine;
@@ -8,35 +7,6 @@ using Xunit;
 // [health]: the player's health, the energy bars and flyers, bonuses, obstacles, steering, death.
 public class HealthTests
 {
-	// Level 1 from a fresh start, gameplay started (tutorial hidden, then play).
-	const string Level1 = "frames 5\nclick btPlaySP\nwait 3\nkey space\nkey space\n";
-	// Level 2 (turrets that shoot the player), for a run with Prefs("cl=1").
-	const string Level2 = "frames 5\nclick btContinueSP\nwait 3\nkey space\nkey space\n";
-
-	static string Prefs(string content)
-	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, content);
-		return file;
-	}
-
-	// What the game prints from now on.
-	static StringWriter Listen()
-	{
-		StringWriter log = new StringWriter();
-		Engine.Log = log;
-		return log;
-	}
-
-	// Runs on from where the script left off, in the host's steps.
-	static void Frames(float seconds)
-	{
-		for (int i = Mathf.RoundToInt(seconds / Program.Step); i > 0; i--)
-		{
-			Engine.Step(Program.Step);
-		}
-	}
-
 	static GameObject Player { get { return GameObject.Find("Player"); } }
 	static HealthManager Health { get { return Player.GetComponent<HealthManager>(); } }
 	static Animation Ship { get { return Player.GetComponent<PlayerAnimations>().playerAnimation; } }
@@ -65,15 +35,10 @@ public class HealthTests
 		return null;
 	}
 
-	static int Count(string text, string line)
-	{
-		return Regex.Matches(text, Regex.Escape(line)).Count;
-	}
-
 	[Fact]
 	public void EnemyBulletTakesItsDamageAndMovesTheBarsThenLowHealthIsTold()
 	{
-		string output = Play.Run(Level2 + "wait 6\n", "--prefs", Prefs("cl=1\n"));
+		string output = Play.Run(Play.Continue + "wait 6\n", "--prefs", Play.Prefs("cl=1\n"));
 		Assert.True(Health.HealthValue < 100f && Health.HealthValue % 10f == 0f, "turret bullets hit: " + Health.HealthValue);
 		Assert.Equal(PlayerKinematics.CollisionTypes.shot, Player.GetComponent<PlayerKinematics>().LastCollisionType);
 		// The turret's shots come at the player head on.
@@ -82,15 +47,15 @@ public class HealthTests
 		Assert.Equal(1f, Clip("mcEnergyRedBar").scaleX);
 		// The bullets that hit are used up: their colliders are off until they are fired again.
 		Assert.False(GameObject.Find("Bullet_0").collider.enabled);
-		Frames(2.5f);
+		Play.Frames(2.5f);
 		Assert.Equal(Health.HealthValue / 100f, Clip("mcEnergyRedBar").scaleX, 3);
 
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		Player.SendMessage("OnNotifyHitHealthBar", Health.HealthValue - 45f);
-		Frames(0.1f);
+		Play.Frames(0.1f);
 		Player.SendMessage("OnNotifyHitHealthBar", 20f);
-		Frames(0.1f);
-		Assert.Equal(1, Count(log.ToString(), "Achievements OnPlayerHealthLow"));
+		Play.Frames(0.1f);
+		Assert.Equal(1, Play.Count(log.ToString(), "Achievements OnPlayerHealthLow"));
 		Assert.Equal("Low energy!", Clip("mcSvolazFastBlinkClass").getChildByName<MovieClip>("mcText").getChildByName<pumpkin.text.TextField>("tfLabel").text);
 	}
 
@@ -98,7 +63,7 @@ public class HealthTests
 	public void BonusesAreTakenOnceForScoreEnergyAndTheirSounds()
 	{
 		// 40 off first, then the money on the centre line, then two steps right to the energy at x 4.
-		string[] output = Play.Run(Level1 + "send Player OnNotifyHitHealthBar 40.0\nwait 5\nscreen\nwait 0.5\nkey right\nkey right\nwait 3.5\n").Split("screen: ");
+		string[] output = Play.Run(Play.Level1 + "send Player OnNotifyHitHealthBar 40.0\nwait 5\nscreen\nwait 0.5\nkey right\nkey right\nwait 3.5\n").Split("screen: ");
 		Assert.Contains("mcSvolazScoreLeftToRightClass", output[1]);
 		Assert.Contains("tfLabel \"200\"", output[1]);
 		Assert.Equal(200, GameObject.Find("GameManagers").GetComponent<ZG_GameManager>().Score);
@@ -106,8 +71,8 @@ public class HealthTests
 		Assert.Equal(85f, Health.FakeHealtValue);
 		Assert.Equal(0.85f, Clip("mcEnergyRedBar").scaleX, 3);
 		Assert.Equal(85, Clip("mcEnergyYellowBar").currentFrame);
-		Assert.Equal(1, Count(output[0] + output[1], "[sound] bonus_money"));
-		Assert.Equal(1, Count(output[0] + output[1], "[sound] bonus_energy"));
+		Assert.Equal(1, Play.Count(output[0] + output[1], "[sound] bonus_money"));
+		Assert.Equal(1, Play.Count(output[0] + output[1], "[sound] bonus_energy"));
 		foreach (Bonus bonus in GameObject.FindGameObjectWithTag("BonusManager").GetComponentsInChildren<Bonus>(true))
 		{
 			bool taken = bonus.transform.position.z < 150f && bonus.transform.position.x == (bonus.transform.position.z < 80f ? 0f : 4f);
@@ -120,30 +85,30 @@ public class HealthTests
 	static void MeetPlayer(GameObject thing, float across)
 	{
 		thing.transform.position = Player.transform.position + new Vector3(across, 0f, 20f * Program.Step);
-		Frames(Program.Step);
+		Play.Frames(Program.Step);
 	}
 
 	[Fact]
 	public void ObstaclesHitOrPassBesideShakingTheCamera()
 	{
 		// The rock at z 280 is met on the centre line; one step left, the pillar at x -4 passes beside.
-		string output = Play.Run(Level1 + "wait 16.2\nkey left\nwait 1\n");
+		string output = Play.Run(Play.Level1 + "wait 16.2\nkey left\nwait 1\n");
 		Assert.Equal(80f, Health.HealthValue);
 		Assert.Equal(PlayerKinematics.CollisionTypes.obstacleFront, Player.GetComponent<PlayerKinematics>().LastCollisionType);
 		Assert.Contains("Achievements OnPlayerCollided\n[sound] pass_by", output);
 		Assert.DoesNotContain("avoid_obstacle", output);
 
 		Transform cam = GameObject.FindGameObjectWithTag("MainCamera").transform;
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		for (int i = 0; i < 60 && !log.ToString().Contains("avoid_obstacle"); i++)
 		{
 			Assert.Equal(2f, cam.position.y);
-			Frames(Program.Step);
+			Play.Frames(Program.Step);
 		}
-		Assert.Equal(1, Count(log.ToString(), "avoid_obstacle"));
-		Frames(Program.Step);
+		Assert.Equal(1, Play.Count(log.ToString(), "avoid_obstacle"));
+		Play.Frames(Program.Step);
 		Assert.NotEqual(2f, cam.position.y);
-		Frames(0.5f);
+		Play.Frames(0.5f);
 		Assert.Equal(2f, cam.position.y);
 		Assert.Equal(80f, Health.HealthValue);
 
@@ -155,15 +120,15 @@ public class HealthTests
 		foreach (GameObject thing in new GameObject[] { bullet, bonus, crate })
 		{
 			thing.transform.position = Player.transform.position + new Vector3(-1.6f, 0f, 20f * Program.Step - 1.5f);
-			Frames(Program.Step);
-			Assert.Equal(thing == crate ? 2 : 1, Count(log.ToString(), "avoid_obstacle"));
+			Play.Frames(Program.Step);
+			Assert.Equal(thing == crate ? 2 : 1, Play.Count(log.ToString(), "avoid_obstacle"));
 		}
 	}
 
 	[Fact]
 	public void HitAnimationFitsTheCollisionAndTheShotsSide()
 	{
-		Play.Run(Level1 + "wait 5\n");
+		Play.Run(Play.Level1 + "wait 5\n");
 		PlayerKinematics kinematics = Player.GetComponent<PlayerKinematics>();
 		GameObject rock = GameObject.Find("Rock");
 		object[] cases = { -0.8f, "HitLeft", 0f, "Hit1", 0.8f, "HitRight", -0.9f, "HitLeft", 0f, "Hit2", 0.9f, "HitRight" };
@@ -178,7 +143,7 @@ public class HealthTests
 			MeetPlayer(thing, (float)cases[i]);
 			Assert.Equal(i < 6, kinematics.LastCollisionType == PlayerKinematics.CollisionTypes.shot);
 			Assert.True(Ship.IsPlaying((string)cases[i + 1]), (string)cases[i + 1]);
-			Frames(0.8f);
+			Play.Frames(0.8f);
 			Assert.True(Ship.IsPlaying("Idle"));
 		}
 		Assert.Equal(10f, Health.HealthValue);
@@ -187,24 +152,24 @@ public class HealthTests
 	[Fact]
 	public void SteeringMovesAcrossWithBoosterRocketsAndQueuedTurns()
 	{
-		string output = Play.Run(Level1 + "wait 2\nkey left\n");
+		string output = Play.Run(Play.Level1 + "wait 2\nkey left\n");
 		BoostersManager boosters = Player.GetComponent<BoostersManager>();
 		Assert.True(boosters.rightBooster.gameObject.active);
 		Assert.False(boosters.leftBooster.gameObject.active);
 		Assert.EndsWith("[sound] rockets\n", output);
 		Assert.True(Ship.IsPlaying("TurnLeft"));
-		Frames(0.14f);
+		Play.Frames(0.14f);
 		Assert.False(boosters.rightBooster.gameObject.active || boosters.leftBooster.gameObject.active);
 
 		// A second turn during the first waits for it to end, then plays the clip again.
-		Frames(0.16f);
+		Play.Frames(0.16f);
 		float played = Ship["TurnLeft"].normalizedTime;
 		Engine.PressKey("left");
-		Frames(Program.Step);
+		Play.Frames(Program.Step);
 		Assert.True(Ship["TurnLeft"].normalizedTime > played);
-		Frames(0.3f);
+		Play.Frames(0.3f);
 		Assert.True(Ship.IsPlaying("TurnLeft") && Ship["TurnLeft"].normalizedTime < 0.5f);
-		Frames(0.5f);
+		Play.Frames(0.5f);
 		Assert.True(Ship.IsPlaying("Idle"));
 		Assert.Equal(-4f, Player.transform.position.x);
 	}
@@ -212,7 +177,7 @@ public class HealthTests
 	[Fact]
 	public void EmptyHealthKillsThePlayerAndStopsTheEnemiesFire()
 	{
-		string output = Play.Run(Level2 + "wait 5\nsend Player OnNotifyHitHealthBar 100.0\nwait 1\nscreen\n", "--prefs", Prefs("cl=1\n"));
+		string output = Play.Run(Play.Continue + "wait 5\nsend Player OnNotifyHitHealthBar 100.0\nwait 1\nscreen\n", "--prefs", Play.Prefs("cl=1\n"));
 		string afterDeath = output.Substring(output.IndexOf("[sound] sad_jingle"));
 		Assert.Contains("[sound] enemy_shot", output.Substring(0, output.IndexOf("[sound] sad_jingle")));
 		Assert.DoesNotContain("enemy_shot", afterDeath);
@@ -226,37 +191,37 @@ public class HealthTests
 	[Fact]
 	public void NegativeDamageHealsAndHitsAtZeroRepeatHarmlessly()
 	{
-		string output = Play.Run(Level1 + "send Player OnNotifyHitHealthBar 40.0\nwait 0.3\nsend Player OnNotifyHitHealthBar -20.0\n");
+		string output = Play.Run(Play.Level1 + "send Player OnNotifyHitHealthBar 40.0\nwait 0.3\nsend Player OnNotifyHitHealthBar -20.0\n");
 		Assert.Equal(80f, Health.HealthValue);
 		Assert.Equal(80f, Health.FakeHealtValue);
 		Assert.Equal(0.8f, Clip("mcEnergyRedBar").scaleX, 3);
 		Player.SendMessage("OnNotifyHitHealthBar", -50f);
 		Assert.Equal(100, Clip("mcEnergyYellowBar").currentFrame);
 
-		StringWriter log = Listen();
+		StringWriter log = Play.Listen();
 		Player.SendMessage("OnNotifyHitHealthBar", 100f);
-		Frames(0.5f);
+		Play.Frames(0.5f);
 		Player.SendMessage("OnNotifyHitHealthBar", 10f);
-		Frames(0.5f);
+		Play.Frames(0.5f);
 		Assert.Equal(0f, Health.HealthValue);
 		Assert.Equal(1, Clip("mcEnergyYellowBar").currentFrame);
-		Assert.Equal(1, Count(log.ToString(), "[sound] sad_jingle"));
+		Assert.Equal(1, Play.Count(log.ToString(), "[sound] sad_jingle"));
 		Assert.DoesNotContain("[error]", output + log);
 	}
 
 	[Fact]
 	public void HealthIsClampedAndTheRedBarFollowsAfterItsDelayAtItsSpeed()
 	{
-		Play.Run(Level1 + "wait 1\n");
+		Play.Run(Play.Level1 + "wait 1\n");
 		Player.SendMessage("OnNotifyHitHealthBar", 40f);
-		Frames(0.6f);
+		Play.Frames(0.6f);
 		Assert.Equal(100f, Health.FakeHealtValue);
-		Frames(2f * Program.Step);
+		Play.Frames(2f * Program.Step);
 		// 10 a second plus a fifth of the gap.
 		float fake = Health.FakeHealtValue;
-		Frames(Program.Step);
+		Play.Frames(Program.Step);
 		Assert.Equal(fake - (10f + (fake - 60f) * 0.2f) * Program.Step, Health.FakeHealtValue, 3);
-		Frames(3f);
+		Play.Frames(3f);
 		Assert.Equal(60f, Health.FakeHealtValue);
 		Assert.Equal(0.6f, Clip("mcEnergyRedBar").scaleX, 3);
 

@@ -12,20 +12,6 @@ public class LevelFlowTests
 	// A fresh start: the start page, Play, level 1 with its tutorial.
 	const string Level1 = "frames 5\nclick btPlaySP\nwait 3\n";
 
-	// Runs on from where the script left off (no input), in the host's steps.
-	static void Frames(float seconds)
-	{
-		for (int i = Mathf.RoundToInt(seconds / Program.Step); i > 0; i--)
-		{
-			Engine.Step(Program.Step);
-		}
-	}
-
-	static ZG_Interface Interface()
-	{
-		return GameObject.Find("Interface").GetComponent<ZG_Interface>();
-	}
-
 	static ZG_GameManager Manager()
 	{
 		return GameObject.Find("GameManagers").GetComponent<ZG_GameManager>();
@@ -34,13 +20,6 @@ public class LevelFlowTests
 	static ZG_CameraManager.CamStates CamState()
 	{
 		return GameObject.FindGameObjectWithTag("MainCamera").GetComponent<ZG_CameraManager>().CamState;
-	}
-
-	static string Prefs(string content)
-	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, content);
-		return file;
 	}
 
 	// The number a text field of that name shows on a printed screen.
@@ -62,7 +41,7 @@ public class LevelFlowTests
 		Assert.Equal(ZG_CameraManager.CamStates.slideshow, CamState());
 		Animation slides = GameObject.Find("SlideshowRef").animation;
 		string playing = slides.Cast<AnimationState>().First(a => slides.IsPlaying(a.name)).name;
-		Frames(3f);
+		Play.Frames(3f);
 		Assert.False(slides.IsPlaying(playing));
 		Assert.True(slides.isPlaying);
 		Assert.Equal(slides.transform.position, GameObject.FindGameObjectWithTag("MainCamera").transform.position);
@@ -85,10 +64,10 @@ public class LevelFlowTests
 		while (kinematics.LinearVelocity == 0f)
 		{
 			Assert.True(loopToStay.normalizedTime < 0.75f);
-			Frames(Program.Step);
+			Play.Frames(Program.Step);
 		}
 		Assert.InRange(loopToStay.normalizedTime, 0.7f, 0.85f);
-		Frames(1f);
+		Play.Frames(1f);
 		Assert.Equal(PlayerAnimations.AnimState.Idle, anims.FSMState);
 		Vector3 camera = GameObject.FindGameObjectWithTag("MainCamera").transform.position;
 		Assert.Equal(player.transform.position.z - 8f, camera.z, 2);
@@ -102,31 +81,31 @@ public class LevelFlowTests
 		Assert.Contains("tfLabel \"Reach the teleport!\"", screens[1]);
 		Assert.Contains("tfLabel \"Half way there!\"", screens[2]);
 		Assert.DoesNotContain("Reach the teleport!", screens[2]);
-		MovieClip progress = Interface().Ingame.getChildByName<MovieClip>("mcProgressBar").getChildByName<MovieClip>("mcPlayerCheck");
+		MovieClip progress = Play.Interface().Ingame.getChildByName<MovieClip>("mcProgressBar").getChildByName<MovieClip>("mcPlayerCheck");
 		int share = (int)(Manager().GetPlayerTrackPerc() * 100f);
 		Assert.InRange(share, 50, 60);
 		Assert.InRange(progress.currentFrame, share - 1, share);
 
-		Frames(9.5f);
+		Play.Frames(9.5f);
 		Assert.Equal(ZG_GameManager.GameOverTypes.Finished, Manager().GameOverType);
 		Assert.Equal(ZG_CameraManager.CamStates.newHappy, CamState());
-		Frames(3f);
-		Assert.True(Interface().Ingame.getChildByName<MovieClip>("mcBarHero").alpha <= 0f);
+		Play.Frames(3f);
+		Assert.True(Play.Interface().Ingame.getChildByName<MovieClip>("mcBarHero").alpha <= 0f);
 		Stage stage = MovieClipOverlayCameraBehaviour.instance.stage;
 		DisplayObject top = stage.getChildAt(stage.numChildren - 1);
 		Assert.Equal("mcUIFader", top.name);
 		Assert.Equal(1f, top.alpha);
-		Assert.Equal(ZG_Interface.IngamePage, Interface().State);
-		Frames(1.5f);
+		Assert.Equal(ZG_Interface.IngamePage, Play.Interface().State);
+		Play.Frames(1.5f);
 		Assert.Equal("empty_scene", Application.loadedLevelName);
-		Assert.Equal(ZG_Interface.RewardPage, Interface().State);
+		Assert.Equal(ZG_Interface.RewardPage, Play.Interface().State);
 		Assert.Null(top.parent);
 	}
 
 	[Fact]
 	public void RewardPageSumsSavesAndContinueLoadsTheNextLevel()
 	{
-		string prefs = Prefs("cl=1\nts=1000\nbs=1500\n");
+		string prefs = Play.Prefs("cl=1\nts=1000\nbs=1500\n");
 		string[] screens = Play.Run("frames 5\nclick btContinueSP\nwait 3\nclick btStartGame\nwait 25.5\nscreen\nkey space\nwait 3\nscreen\n",
 			"--prefs", prefs).Split("screen: ");
 		string reward = screens[1];
@@ -151,7 +130,7 @@ public class LevelFlowTests
 	[Fact]
 	public void AfterLevelSevenTheFinalRewardAndPlayAgainResetProgress()
 	{
-		string prefs = Prefs("cl=6\nts=2000\nbs=2500\n");
+		string prefs = Play.Prefs("cl=6\nts=2000\nbs=2500\n");
 		string output = Play.Run("frames 5\nclick btContinueSP\nwait 3\nclick btStartGame\nwait 25.5\nscreen\nclick btRewardContinue\nscreen\n"
 			+ "wait 3\nclick btPlayAgain\nwait 1\nscreen\n", "--prefs", prefs);
 		string[] screens = output.Split("screen: ");
@@ -162,7 +141,7 @@ public class LevelFlowTests
 		Assert.Contains("[sound] end_game_jingle", screens[1]);
 		Assert.Contains("[page] SaveHighscore(" + total + ")", screens[1]);
 		Assert.DoesNotContain("btContinueSP", screens[3]);
-		Assert.Equal(ZG_Interface.StartPage, Interface().State);
+		Assert.Equal(ZG_Interface.StartPage, Play.Interface().State);
 		string[] saved = File.ReadAllLines(prefs);
 		Assert.Contains("cl=0", saved);
 		Assert.Contains("ts=0", saved);
@@ -183,7 +162,7 @@ public class LevelFlowTests
 		Assert.StartsWith("level_1", screens[2]);
 		Assert.Contains("[page] SaveHighscore(200)", screens[2]);
 		Assert.Contains("btPlaySP", screens[3]);
-		Assert.Equal(ZG_Interface.StartPage, Interface().State);
+		Assert.Equal(ZG_Interface.StartPage, Play.Interface().State);
 		Assert.Equal(ZG_GameManager.GameOverTypes.NoEnergy, Manager().GameOverType);
 	}
 
@@ -220,17 +199,17 @@ public class LevelFlowTests
 	{
 		Play.Run(Level1);
 		Transform player = GameObject.FindGameObjectWithTag("Player").transform;
-		MovieClip progress = Interface().Ingame.getChildByName<MovieClip>("mcProgressBar").getChildByName<MovieClip>("mcPlayerCheck");
+		MovieClip progress = Play.Interface().Ingame.getChildByName<MovieClip>("mcProgressBar").getChildByName<MovieClip>("mcPlayerCheck");
 		player.position = new Vector3(0f, 0f, 100f);
 		Assert.Equal(0.25f, Manager().GetPlayerTrackPerc(), 4);
-		Frames(Program.Step);
+		Play.Frames(Program.Step);
 		Assert.Equal(25, progress.currentFrame);
 		player.position = new Vector3(0f, 0f, 379f);
-		Frames(Program.Step);
+		Play.Frames(Program.Step);
 		Assert.Equal(94, progress.currentFrame);
 		Assert.Equal(ZG_GameManager.GameOverTypes.None, Manager().GameOverType);
 		player.position = new Vector3(0f, 0f, 381f);
-		Frames(Program.Step);
+		Play.Frames(Program.Step);
 		Assert.Equal(ZG_GameManager.GameOverTypes.Finished, Manager().GameOverType);
 	}
 
@@ -239,7 +218,7 @@ public class LevelFlowTests
 	{
 		Engine.Reset();
 		Engine.Log = TextWriter.Null;
-		Engine.PrefsFile = Prefs("cl=5\n");
+		Engine.PrefsFile = Play.Prefs("cl=5\n");
 		ZG_Interface.PlayerPersistentData data = new ZG_Interface.PlayerPersistentData();
 		Assert.False(data.NextLevel());
 		Assert.Equal(6, data.GetCurrentLevel());

@@ -13,16 +13,9 @@ public class MissionTests
 	{
 		if (level == 1)
 		{
-			return Play.Run("frames 5\nclick btPlaySP\nwait 3\nkey space\nkey space\n" + play);
+			return Play.Run(Play.Level1 + play);
 		}
-		return Play.Run("frames 5\nclick btContinueSP\nwait 3\nclick btStartGame\n" + play, "--prefs", Prefs("cl=" + (level - 1) + "\n"));
-	}
-
-	static string Prefs(string content)
-	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, content);
-		return file;
+		return Play.Run("frames 5\nclick btContinueSP\nwait 3\nclick btStartGame\n" + play, "--prefs", Play.Prefs("cl=" + (level - 1) + "\n"));
 	}
 
 	static int Count(string text, string part)
@@ -30,22 +23,9 @@ public class MissionTests
 		return text.Split(part).Length - 1;
 	}
 
-	static void Frames(float seconds)
-	{
-		for (int i = Mathf.RoundToInt(seconds / Program.Step); i > 0; i--)
-		{
-			Engine.Step(Program.Step);
-		}
-	}
-
-	static ZG_Interface Interface()
-	{
-		return GameObject.Find("Interface").GetComponent<ZG_Interface>();
-	}
-
 	static MovieClip Box()
 	{
-		return Interface().Ingame.getChildByName<MovieClip>("mcSideMission");
+		return Play.Interface().Ingame.getChildByName<MovieClip>("mcSideMission");
 	}
 
 	// The run's one result: its sound once, the other sound never, and the box showing it.
@@ -108,18 +88,18 @@ public class MissionTests
 	public void LevelFourFinishedWithoutFiringAddsFiveThousandAndAShotFailsItOnce()
 	{
 		// The stored done flag is read, but each level start clears it for that level, and nothing saves it.
-		string prefs = Prefs("cl=3\nlev4_NO_FIRE=1\n");
+		string prefs = Play.Prefs("cl=3\nlev4_NO_FIRE=1\n");
 		Play.Run("frames 5\n", "--prefs", prefs);
 		Assert.True(GameObject.Find("GameManagers").GetComponent<ZG_Achievements>().IsAchievementDone(3, ZG_Achievements.AchievementType.NO_FIRE));
 		string output = Play.Run("frames 5\nclick btContinueSP\nwait 3\nclick btStartGame\nwait 21.5\n", "--prefs", prefs);
 		AssertMission(output, true);
 		// The box fades 1.5 s after the result, in about half a second.
-		Frames(0.7f);
+		Play.Frames(0.7f);
 		Assert.Equal(1f, Box().alpha);
-		Frames(1f);
+		Play.Frames(1f);
 		Assert.True(Box().alpha <= 0f);
-		Frames(3f);
-		Assert.Equal(ZG_Interface.RewardPage, Interface().State);
+		Play.Frames(3f);
+		Assert.Equal(ZG_Interface.RewardPage, Play.Interface().State);
 		Assert.Equal("Side mission completed!", Text("tfSideMissionLabel"));
 		Assert.Equal("5000", Text("tfSideMissionScore"));
 		int parts = int.Parse(Text("tfCurrentScore")) + int.Parse(Text("tfEnergyScore")) + int.Parse(Text("tfAccuracyScore"));
@@ -146,7 +126,7 @@ public class MissionTests
 		// Two steps right take the energy pack at x = 4; the failed box fades once the level is finished.
 		AssertMission(Run(6, "wait 5\nkey right\nwait 0.2\nkey right\nwait 5\n"), false);
 		Assert.Equal(1f, Box().alpha);
-		Frames(12f);
+		Play.Frames(12f);
 		Assert.True(Box().alpha <= 0f);
 		// Health under half sounds the alarm, which fails it too.
 		string output = Run(6, "wait 3\nsend Player OnNotifyHitHealthBar 60.0\n");
@@ -165,13 +145,13 @@ public class MissionTests
 	[Fact]
 	public void OnlyTheFirstEscapeOfTheCheckedClassDuringGameplayFailsTheMission()
 	{
-		Play.Run("frames 5\nclick btContinueSP\nwait 3\n", "--prefs", Prefs("cl=4\n"));
+		Play.Run("frames 5\nclick btContinueSP\nwait 3\n", "--prefs", Play.Prefs("cl=4\n"));
 		StringWriter log = new StringWriter();
 		Engine.Log = log;
 		GameObject managers = GameObject.Find("GameManagers");
 		managers.SendMessage("OnEnemyAlive", EnemyManager.EnemyClasses.kamikaze);
 		Engine.PressKey("space");
-		Frames(0.5f);
+		Play.Frames(0.5f);
 		managers.SendMessage("OnEnemyAlive", EnemyManager.EnemyClasses.small);
 		Assert.DoesNotContain("FAILED", log.ToString());
 		managers.SendMessage("OnEnemyAlive", EnemyManager.EnemyClasses.kamikaze);
