@@ -171,7 +171,8 @@ public static class Scenes
 	{
 		GameObject root = Obj("Root", null, null, Vector3.zero);
 		root.AddComponent<LevelRoot>();
-		root.AddComponent<LevelSettings>().playerMaxEnergy = 100f;
+		// The last level gives the least energy: its two obstacles are enough to end it.
+		root.AddComponent<LevelSettings>().playerMaxEnergy = level == ZG_Interface.LevelsCount ? 40f : 100f;
 		Obj("Start", root, null, Vector3.zero);
 
 		GameObject player = Shape(PrimitiveType.Sphere, "Player", root, Vector3.zero);

@@ -39,7 +39,7 @@ public class AvTests
 		output = Play.Run(Play.Continue + "wait 27\nclick btRewardContinue\nwait 3.9\n", "--prefs", Play.Prefs("cl=6\n"));
 		Assert.Equal("", InOrder(output, "[sound] ingame_music", "[sound] happy_jingle", "[sound] stop ingame_music",
 			"ON REWARD ENTER", "[sound] interface_music", "ON FINAL REWARD ENTER", "[sound] stop interface_music",
-			"[sound] end_game_jingle", "SAVE TOTAL SCORE0", "[page] SaveHighscore(1000)"));
+			"[sound] end_game_jingle", "SAVE TOTAL SCORE0", "[page] SaveHighscore(400)"));
 		StringWriter log = Play.Listen();
 		Play.Frames(0.2f);
 		Assert.Equal("[sound] interface_music\n", log.ToString());

@@ -151,15 +151,16 @@ public class LevelFlowTests
 	[Fact]
 	public void DeathOpensTheRetryPageWithTryAgainAndMenu()
 	{
-		// Health to zero by the message hits deliver, once the money bonus is taken (score 200).
-		string death = "key space\nkey space\nwait 7\nsend Player OnNotifyHitHealthBar 100.0\nwait 5\n";
-		string[] screens = Play.Run(Level1 + death + "screen\nclick btTryAgain\nwait 3\nscreen\n" + death + "click btMenu\nwait 1\nscreen\n")
-			.Split("screen: ");
+		// The last level's energy runs out on its two obstacles: the rock straight ahead, then the pillar two steps
+		// to the left, after the money bonus is taken (score 200).
+		string death = "key space\nwait 17\nkey left\nkey left\nwait 8\n";
+		string[] screens = Play.Run("frames 5\nclick btContinueSP\nwait 3\n" + death + "screen\nclick btTryAgain\nwait 3\nscreen\n" + death
+			+ "click btMenu\nwait 1\nscreen\n", "--prefs", Play.Prefs("cl=6\n")).Split("screen: ");
 		Assert.Contains("[sound] sad_jingle", screens[0]);
 		Assert.Contains("tfLevelLabel \"Mission failed\"", screens[1]);
 		Assert.Contains("tfTotalScore \"200\"", screens[1]);
 		Assert.Contains("[page] SaveHighscore(200)", screens[0]);
-		Assert.StartsWith("level_1", screens[2]);
+		Assert.StartsWith("level_7", screens[2]);
 		Assert.Contains("[page] SaveHighscore(200)", screens[2]);
 		Assert.Contains("btPlaySP", screens[3]);
 		Assert.Equal(ZG_Interface.StartPage, Play.Interface().State);
