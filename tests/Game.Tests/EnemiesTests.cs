@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using pumpkin.display;
-using pumpkin.swf;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +12,7 @@ public class EnemiesTests
 
 	static string[] Level(int level)
 	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, "cl=" + (level - 1) + "\n");
-		return new string[] { "--prefs", file };
+		return new string[] { "--prefs", Play.Prefs("cl=" + (level - 1) + "\n") };
 	}
 
 	static Transform Player { get { return GameObject.FindGameObjectWithTag("Player").transform; } }
@@ -24,17 +20,6 @@ public class EnemiesTests
 	static Enemy First { get { return Enemies[0]; } }
 	static ZG_GameManager Game { get { return GameObject.FindGameObjectWithTag("GameManagers").GetComponent<ZG_GameManager>(); } }
 	static Animation Model(Enemy enemy) { return enemy.gameObject.GetComponentInChildren<Animation>(); }
-
-	static DisplayObject Find(DisplayObjectContainer parent, string name)
-	{
-		DisplayObject found = null;
-		for (int i = 0; i < parent.numChildren && found == null; i++)
-		{
-			DisplayObject child = parent.getChildAt(i);
-			found = child.name == name ? child : child is DisplayObjectContainer ? Find((DisplayObjectContainer)child, name) : null;
-		}
-		return found;
-	}
 
 	[Fact]
 	public void SpawnedOnceThenFlownByClass()
@@ -149,7 +134,7 @@ public class EnemiesTests
 		}
 		Engine.MouseUp();
 		Assert.Equal(score + 200, game.Score);
-		Assert.Equal((int)screen.x, Find(MovieClipOverlayCameraBehaviour.instance.stage, "mcSvolazScoreFastClass").x, 0);
+		Assert.Equal((int)screen.x, Play.Find("mcSvolazScoreFastClass").x, 0);
 		Assert.Equal(1, Play.Count(log, "[sound] explosion_"));
 		GameObject explosion = GameObject.Find("EnemyExplosion_0");
 		Assert.True(explosion.GetComponentInChildren<ParticleSystem>().isPlaying);

@@ -62,26 +62,9 @@ public class MissionTests
 		AssertMission(Run(3, "wait 12\n"), false);
 	}
 
-	// The last visible object of that name on the stage, as the host's `click` finds it.
-	static DisplayObject Find(DisplayObjectContainer parent, string name)
-	{
-		DisplayObject found = null;
-		for (int i = 0; i < parent.numChildren; i++)
-		{
-			DisplayObject child = parent.getChildAt(i);
-			if (child.visible)
-			{
-				found = child.name == name ? child : found;
-				DisplayObject inside = child is DisplayObjectContainer ? Find((DisplayObjectContainer)child, name) : null;
-				found = inside ?? found;
-			}
-		}
-		return found;
-	}
-
 	static string Text(string name)
 	{
-		return ((TextField)Find(pumpkin.swf.MovieClipOverlayCameraBehaviour.instance.stage, name)).text;
+		return ((TextField)Play.Find(name)).text;
 	}
 
 	[Fact]

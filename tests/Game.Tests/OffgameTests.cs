@@ -1,6 +1,5 @@
 using System.IO;
 using pumpkin.display;
-using pumpkin.swf;
 using pumpkin.text;
 using UnityEngine;
 using Xunit;
@@ -24,28 +23,9 @@ public class OffgameTests
 		return file;
 	}
 
-	// The topmost clip of that name under the stage.
-	static DisplayObject Clip(DisplayObjectContainer parent, string name)
-	{
-		DisplayObject found = null;
-		for (int i = 0; i < parent.numChildren; i++)
-		{
-			DisplayObject child = parent.getChildAt(i);
-			if (child.name == name)
-			{
-				found = child;
-			}
-			if (child is DisplayObjectContainer && Clip((DisplayObjectContainer)child, name) != null)
-			{
-				found = Clip((DisplayObjectContainer)child, name);
-			}
-		}
-		return found;
-	}
-
 	static ZG_Interface.PlayerPersistentData Saved()
 	{
-		return GameObject.FindGameObjectWithTag("Interface").GetComponent<ZG_Interface>().PlayerData;
+		return Play.Interface().PlayerData;
 	}
 
 	[Fact]
@@ -106,8 +86,7 @@ public class OffgameTests
 			System.Array.ConvertAll(pings, l => l.Substring(Ping.Length, l.IndexOf('/', Ping.Length) - Ping.Length + 1)));
 
 		// Ending in English: the play button's label is laid out again for "Play" (4 glyphs of 10 + 16).
-		Stage stage = MovieClipOverlayCameraBehaviour.instance.stage;
-		Assert.Equal(56f, ((TextField)Clip((MovieClip)Clip(stage, "btPlaySP"), "tfLabel")).width);
+		Assert.Equal(56f, ((TextField)Play.Find((MovieClip)Play.Find("btPlaySP"), "tfLabel")).width);
 	}
 
 	[Fact]

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using pumpkin.display;
+using pumpkin.swf;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +62,29 @@ public static class Play
 	public static int Count(object text, string line)
 	{
 		return Regex.Matches(text.ToString(), Regex.Escape(line)).Count;
+	}
+
+	// The topmost visible display object of that name on the interface stage, or under parent: depth first,
+	// children in drawing order, so the last match is drawn on top.
+	public static DisplayObject Find(string name)
+	{
+		return Find(MovieClipOverlayCameraBehaviour.instance.stage, name);
+	}
+
+	public static DisplayObject Find(DisplayObjectContainer parent, string name)
+	{
+		DisplayObject found = null;
+		for (int i = 0; i < parent.numChildren; i++)
+		{
+			DisplayObject child = parent.getChildAt(i);
+			if (child.visible)
+			{
+				found = child.name == name ? child : found;
+				DisplayObject inside = child is DisplayObjectContainer ? Find((DisplayObjectContainer)child, name) : null;
+				found = inside ?? found;
+			}
+		}
+		return found;
 	}
 
 	// The game's interface, found by name.

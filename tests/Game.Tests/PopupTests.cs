@@ -1,4 +1,3 @@
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -11,14 +10,7 @@ public class PopupTests
 
 	static string Run(string script, string prefs = "cl=2\nts=0\nbs=0\n")
 	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, prefs);
-		return Play.Run(script, "--prefs", file);
-	}
-
-	static ZG_Interface Interface()
-	{
-		return GameObject.FindGameObjectWithTag("Interface").GetComponent<ZG_Interface>();
+		return Play.Run(script, "--prefs", Play.Prefs(prefs));
 	}
 
 	static bool Paused()
@@ -152,14 +144,14 @@ public class PopupTests
 		Assert.DoesNotContain("[error]", output);
 		Assert.Contains("mcCrosshairClass", output.Split("screen: ")[1]);
 		Assert.False(Screen.showCursor);
-		Assert.Null(Interface().RemovePopup());
+		Assert.Null(Play.Interface().RemovePopup());
 	}
 
 	[Fact]
 	public void AnOpenPopupMovesToTheTopAndTutorialsNeverPause()
 	{
 		Run("frames 5\nclick btPlaySP\nwait 2\n", "");
-		ZG_Interface ui = Interface();
+		ZG_Interface ui = Play.Interface();
 		Assert.False(Paused());
 		ui.ShowPopup("paused");
 		ui.ShowPopup("quit");

@@ -1,6 +1,5 @@
 using System.IO;
 using pumpkin.display;
-using pumpkin.swf;
 using UnityEngine;
 using Xunit;
 
@@ -15,25 +14,7 @@ public class WeaponsTests
 
 	static MovieClip Clip(string name)
 	{
-		return Clip(MovieClipOverlayCameraBehaviour.instance.stage, name);
-	}
-
-	static MovieClip Clip(DisplayObjectContainer parent, string name)
-	{
-		for (int i = 0; i < parent.numChildren; i++)
-		{
-			DisplayObject child = parent.getChildAt(i);
-			MovieClip found = child.name == name ? child as MovieClip : null;
-			if (found == null && child is DisplayObjectContainer)
-			{
-				found = Clip((DisplayObjectContainer)child, name);
-			}
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
+		return (MovieClip)Play.Find(name);
 	}
 
 	static bool Playing(GameObject go) { return go.GetComponentInChildren<ParticleSystem>().isPlaying; }
