@@ -157,6 +157,8 @@ public class BulletManager : MonoBehaviour {
 	/// </summary>
 	private void OnStartGameplay() {
 		FindRoot();
+		if(null == enemyBullets)
+			return;
 		ReleaseAllBullets();
 		ParentAllBulletsToRootAndPlaceFarAway();
 		SendStartGameplayMessageToAllBullets();

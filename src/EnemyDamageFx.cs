@@ -70,14 +70,17 @@ public class EnemyDamageFx : MonoBehaviour
         MeshRenderer[] renderers = gameObject.GetComponentsInChildren <MeshRenderer>();
         for (int i = 0; i < renderers.Length; i++)
         {
+            // materials gives a copy of the array: the new one is handed back once filled.
+            Material[] materials = renderers[i].materials;
             for (int j = 0; j < renderers[i].materials.Length; j++)
             {
                 Material mat = new Material(Shader.Find("Diffuse"));
                 mat.name = renderers[i].materials[j].name;
                 mat.mainTexture = renderers[i].materials[j].mainTexture;
-                renderers[i].materials[j] = mat;
-                flashingMaterials.Add(renderers[i].materials[j]);
+                materials[j] = mat;
+                flashingMaterials.Add(materials[j]);
             }
+            renderers[i].materials = materials;
         }
     }
 

@@ -157,7 +157,7 @@ public class EnemyShootBehaviour : MonoBehaviour
 	{
 		bool hasCleanShot = true;
 
-		Vector3 aimPoint = GetBurstAimPoint(playerKinematics.GetTrasversalForEnemies());
+		Vector3 aimPoint = GetBurstAimPoint(burstAimTrasversal);
 		Ray shootCheckRay = new Ray(burstOrigins[0].position, aimPoint - burstOrigins[0].position);
 		
 		RaycastHit hitInfo;

@@ -181,6 +181,8 @@ public class PlayerAnimations : MonoBehaviour
 			AddState(AnimState.Dead, OnDeadEnter, OnDeadExec, OnDeadExit);
 			AddState(AnimState.LoopStart, OnLoopStartEnter, OnLoopStartExec, OnLoopStartExit);
 			AddState(AnimState.LoopStartToIdle, OnLoopStartToIdleEnter, OnLoopStartToIdleExec, OnLoopStartToIdleExit);
+			// A respawned ship has no jump clip of its own: it flies on as in idle.
+			AddState(AnimState.Jump, OnIdleEnter, OnIdleExec, OnIdleExit);
 			
 			gameManager = GameObject.FindGameObjectWithTag("GameManagers").GetComponentInChildren<ZG_GameManager>();
 			cameraManager = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<ZG_CameraManager>();

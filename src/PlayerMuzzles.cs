@@ -23,6 +23,9 @@ public class PlayerMuzzles : MonoBehaviour
 	private MuzzleSide lastSide;
 	
 	private bool shouldAlternateSides;
+
+	// Shots started per side, so only the latest shot's coroutine stops its muzzle.
+	private int[] muzzleShots = new int[2];
 	
 	/// <summary>
 	/// Ensures both muzzle objects are active and hold a particle system, then starts with both
@@ -99,11 +102,13 @@ public class PlayerMuzzles : MonoBehaviour
 	
 	IEnumerator MuzzleActivationCoroutine (MuzzleSide side)
 	{
+		int shot = ++muzzleShots[(int)side];
 		muzzleParticles[(int)side].Play(true);
-		// Each shot starts its own coroutine, so an earlier one can stop a muzzle started by a
-		// later shot when shots come faster than muzzleTime.
+		// Each shot starts its own coroutine; an earlier one leaves the muzzle to a later shot that
+		// came before muzzleTime was over.
 		yield return new WaitForSeconds(muzzleTime);
-		muzzleParticles[(int)side].Stop(true);
+		if (shot == muzzleShots[(int)side])
+			muzzleParticles[(int)side].Stop(true);
 	}
 
 	void NextSide ()

@@ -50,7 +50,7 @@ public class WeaponsManager : MonoBehaviour
 		get {
 			// Uses the same offset that BindAndEnableCurrentWeapon gives the held weapon, so shots
 			// start where the weapon sits.
-			return weaponAnchor.position + anchorOffset;
+			return weaponAnchor.TransformPoint(anchorOffset);
 		}
 	}
 	public GameObject CurrentWeaponObject {

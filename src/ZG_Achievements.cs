@@ -710,6 +710,11 @@ public class ZG_Achievements : MonoBehaviour
         {
             achievementInfo.done = !achievementNoCollisionToDo;
         }
+
+        if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_ENERGY_PACK, out achievementInfo))
+        {
+            achievementInfo.done = !achievementNoEnergyPackToDo;
+        }
     }
 
     /// <summary>

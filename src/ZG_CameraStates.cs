@@ -214,7 +214,7 @@ public class ZG_CameraStates : MonoBehaviour
 				slideShowCameras = new int[] { 2, 1, 4, 3 };
 				break;
 			case 2:
-				slideShowCameras = new int[] { 3, 4, 2, 3 };
+				slideShowCameras = new int[] { 3, 4, 2, 1 };
 				break;
 		}
 
@@ -228,7 +228,7 @@ public class ZG_CameraStates : MonoBehaviour
 		slideShowRefAnim.Play("camera_show_" + slideShowCameras[slideShowIdx]);
 		// Samples immediately so the frozen first pose is applied this frame rather than the next
 		// update.
-		animation.Sample();
+		slideShowRefAnim.Sample();
 
 		stateEnterTime = time;
 	}
@@ -276,6 +276,7 @@ public class ZG_CameraStates : MonoBehaviour
 			// starting the game.
 			if (interfaces.TutorialVisible)
 			{
+				interfacePlayPressed = false;
 				interfaces.SendMessage("BtPlayTutorialPressed");
 			}
 			else

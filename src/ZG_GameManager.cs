@@ -514,6 +514,17 @@ public class ZG_GameManager : MonoBehaviour
 			ZG_CameraManager.CamStates camState = cameraManager.CamState;
 		}
 
+		// The session time runs down while playing; at 0 the game ends by timeout.
+		if ( gameOverType == GameOverTypes.None && gameState == GameStates.Running )
+		{
+			gameplayTime -= TimeManager.Instance.MasterSource.DeltaTime;
+			if ( gameplayTime <= 0 )
+			{
+				gameplayTime = 0;
+				gameOverType = GameOverTypes.Timeout;
+			}
+		}
+
 // HAPPY SAD WORKFLOW
 		// do timeout
 		if ( gameOverType == GameOverTypes.Timeout && gameState == GameStates.Running )

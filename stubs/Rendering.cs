@@ -132,7 +132,16 @@ namespace UnityEngine
 				shared = own;
 				return (Material[])own.Clone();
 			}
-			set { sharedMaterials = value; }
+			// A material no renderer has yet becomes this one's own, so reading it back gives it, not a copy.
+			set
+			{
+				sharedMaterials = value;
+				foreach (Material m in shared)
+				{
+					if (m != null && m.owner == null)
+						m.owner = this;
+				}
+			}
 		}
 	}
 
