@@ -27,6 +27,9 @@ public class EnemiesTests
 		// Level 5: the kamikaze is made when the player comes within 80 of its spawner.
 		Play.Run(Continue + "wait 2.5\n", Level(5));
 		Assert.Empty(Enemies);
+		Material made = new Material(Shader.Find("Specular"));
+		made.name = "hull";
+		GameObject.Find("EnemyManager").GetComponent<EnemyManager>().kamikazeTemplate.transform.GetChild(0).renderer.sharedMaterial = made;
 		StringWriter log = Play.Listen();
 		while (Enemies.Length == 0)
 		{
@@ -35,6 +38,10 @@ public class EnemiesTests
 		Assert.True(100f - Player.position.z < 80f);
 		Enemy kamikaze = First;
 		Assert.True((kamikaze.transform.position - new Vector3(-3f, 8f, 120f)).magnitude < 1f);
+		// Its hull wears a Diffuse copy of the template's material, by the same name.
+		Material hull = kamikaze.transform.GetChild(0).renderer.sharedMaterial;
+		Assert.Equal("Diffuse", hull.shader.name);
+		Assert.Equal("hull", hull.name);
 
 		// To the waypoint, where it stops and spins up for 0.4 s with its pass sound, then dives at the player.
 		while (!Model(kamikaze).isPlaying)
@@ -186,6 +193,16 @@ public class EnemiesTests
 		{
 			Assert.Equal(parked[i], GameObject.Find("Bullet_" + i).transform.position);
 		}
+		Assert.DoesNotContain("[error]", log.ToString());
+
+		// No pool at all (no bullets set): gameplay starts as well.
+		Play.Run("frames 5\nclick btContinueSP\nwait 3\n", Level(2));
+		BulletManager.Instance.numEnemyBullets = 0;
+		BulletManager.Instance.Start();
+		log = Play.Listen();
+		Engine.PressKey("space");
+		Play.Steps(90);
+		Assert.Equal(ZG_GameManager.GameStates.Running, Game.GameState);
 		Assert.DoesNotContain("[error]", log.ToString());
 	}
 

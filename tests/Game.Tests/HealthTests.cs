@@ -167,6 +167,9 @@ public class HealthTests
 		Assert.False(GameObject.Find("EnemyManager").GetComponent<EnemyManager>().EnemyCanShoot);
 		Assert.True(Ship.IsPlaying("Dead"));
 		Assert.Equal(0f, GameObject.Find("IngameSounds").GetComponents<AudioSource>()[0].volume);
+		// A respawned ship flies on as in idle.
+		Player.SendMessage("OnRespawn");
+		Assert.True(Ship.IsPlaying("Idle"));
 	}
 
 	[Fact]

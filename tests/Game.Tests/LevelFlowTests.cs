@@ -46,6 +46,13 @@ public class LevelFlowTests
 		Assert.True(slides.isPlaying);
 		Assert.Equal(slides.transform.position, GameObject.FindGameObjectWithTag("MainCamera").transform.position);
 
+		// The interface's play press while the tutorial shows only closes it: the flight waits for the next press.
+		Play.Run(Level1);
+		LevelRoot.Instance.BroadcastMessage("OnInterfacePlayPressed", 0f);
+		Play.Frames(0.5f);
+		Assert.False(Play.Interface().TutorialVisible);
+		Assert.NotEqual(ZG_GameManager.GameStates.Running, Manager().GameState);
+
 		string output = Play.Run(Level1 + "click btPlayTutorial\nscreen\nclick btStartGame\n");
 		string tutorialDone = output.Split("screen: ")[1];
 		Assert.DoesNotContain("mcPopupTutorial", tutorialDone);
@@ -100,6 +107,19 @@ public class LevelFlowTests
 		Assert.Equal("empty_scene", Application.loadedLevelName);
 		Assert.Equal(ZG_Interface.RewardPage, Play.Interface().State);
 		Assert.Null(top.parent);
+	}
+
+	[Fact]
+	public void SessionTimeRunsDownWhilePlayingThenTimesOut()
+	{
+		// With 5 s left (the game manager's short-time message), the run times out 5 s later.
+		Play.Run(Level1 + "key space\nkey space\nwait 1\nsend GameManagers CheatGamplayLittleTime\nwait 4.5\n");
+		Assert.InRange(Manager().GameplayTime, 0.1f, 1f);
+		Assert.Equal(ZG_GameManager.GameOverTypes.None, Manager().GameOverType);
+		Play.Frames(1f);
+		Assert.Equal(ZG_GameManager.GameOverTypes.Timeout, Manager().GameOverType);
+		Assert.Equal(ZG_GameManager.GameStates.HappySad, Manager().GameState);
+		Assert.True(GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerAnimations>().IsTimeout);
 	}
 
 	[Fact]

@@ -106,6 +106,9 @@ public class MissionTests
 	public void LevelSixFinishedWithoutEnergyPackOrHealthAlarm()
 	{
 		AssertMission(Run(6, "wait 22\n"), true);
+		// A level that ends in any state but HappySad rolls the mission back.
+		GameObject.Find("GameManagers").SendMessage("OnLevelEnd");
+		Assert.False(GameObject.Find("GameManagers").GetComponent<ZG_Achievements>().IsAchievementDone(5, ZG_Achievements.AchievementType.NO_ENERGY_PACK));
 		// Two steps right take the energy pack at x = 4; the failed box fades once the level is finished.
 		AssertMission(Run(6, "wait 5\nkey right\nwait 0.2\nkey right\nwait 5\n"), false);
 		Assert.Equal(1f, Box().alpha);

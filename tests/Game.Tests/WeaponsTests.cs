@@ -204,5 +204,9 @@ public class WeaponsTests
 		thing.tag = "BonusManager";
 		info.Set(true, thing, Vector3.zero);
 		Assert.False(info.IsAimingAtEnemy());
+
+		// Shots start where the held weapon sits, also with the player turned.
+		Player.transform.rotation = Quaternion.Euler(0f, 30f, 20f);
+		Assert.True((Weapons.WeaponShootPoint - Weapons.CurrentWeaponObject.transform.position).magnitude < 0.001f);
 	}
 }
