@@ -72,11 +72,11 @@ public class EnemyDamageFx : MonoBehaviour
         {
             // materials gives a copy of the array: the new one is handed back once filled.
             Material[] materials = renderers[i].materials;
-            for (int j = 0; j < renderers[i].materials.Length; j++)
+            for (int j = 0; j < materials.Length; j++)
             {
                 Material mat = new Material(Shader.Find("Diffuse"));
-                mat.name = renderers[i].materials[j].name;
-                mat.mainTexture = renderers[i].materials[j].mainTexture;
+                mat.name = materials[j].name;
+                mat.mainTexture = materials[j].mainTexture;
                 materials[j] = mat;
                 flashingMaterials.Add(materials[j]);
             }
