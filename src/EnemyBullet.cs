@@ -49,7 +49,6 @@ public class EnemyBullet : MonoBehaviour
 	
 	private void MoveForward()
 	{
-		Vector3 oldPosition = transform.position;
 		Vector3 newPosition = transform.position + transform.forward * TimeManager.Instance.MasterSource.DeltaTime * speed;
 		transform.position = newPosition;
 	}

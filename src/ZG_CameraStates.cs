@@ -247,13 +247,10 @@ public class ZG_CameraStates : MonoBehaviour
 			return;
 		}
 
-		float totalTime = TimeManager.Instance.MasterSource.TotalTime;
-		float deltaTime = Time.deltaTime;
-
 		// The camera copies the animated reference object; rotation is taken from its local
 		// rotation.
-		base.transform.position = slideShowRefAnim.transform.position;
-		base.transform.rotation = slideShowRefAnim.transform.localRotation;
+		transform.position = slideShowRefAnim.transform.position;
+		transform.rotation = slideShowRefAnim.transform.localRotation;
 
 		// Clip counts as finished just short of its end so the next one is started before playback
 		// stops or wraps.

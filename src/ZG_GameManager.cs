@@ -489,8 +489,6 @@ public class ZG_GameManager : MonoBehaviour
 		if ( !canProcede )
 			return;
 
-		float totalTime = TimeManager.Instance.MasterSource.TotalTime;
-
 		// The interface is started once, on the first frame that Update is allowed to run.
 		if ( firstFrame )
 		{
@@ -507,11 +505,6 @@ public class ZG_GameManager : MonoBehaviour
 		{
 			gameOverType = GameOverTypes.NoEnergy;
 			gameState = GameStates.HappySad;
-		}
-
-		if ( gameOverType == GameOverTypes.None )
-		{
-			ZG_CameraManager.CamStates camState = cameraManager.CamState;
 		}
 
 		// The session time runs down while playing; at 0 the game ends by timeout.

@@ -103,18 +103,18 @@ public class ZG_OffgameSoundsManager : MonoBehaviour
 
 	private void Awake()
 	{
-		this.musicSource = base.gameObject.AddComponent<AudioSource>();
+		this.musicSource = gameObject.AddComponent<AudioSource>();
 		this.musicSource.volume = 0.7f;
 		this.musicSource.playOnAwake = false;
 		this.musicSource.loop = true;
-		this.bgSource = base.gameObject.AddComponent<AudioSource>();
+		this.bgSource = gameObject.AddComponent<AudioSource>();
 		this.bgSource.volume = 0.7f;
 		this.bgSource.playOnAwake = false;
 		this.bgSource.loop = true;
-		this.logSource = base.gameObject.AddComponent<AudioSource>();
+		this.logSource = gameObject.AddComponent<AudioSource>();
 		this.logSource.playOnAwake = false;
 		this.logSource.volume = 1f;
-		this.jingleSource = base.gameObject.AddComponent<AudioSource>();
+		this.jingleSource = gameObject.AddComponent<AudioSource>();
 		this.jingleSource.playOnAwake = false;
 		this.jingleSource.volume = 0.7f;
 		this.fadeInMusic = false;

@@ -346,27 +346,27 @@ public class ZG_SoundsManager : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		this.musicSource = base.gameObject.AddComponent<AudioSource>();
+		this.musicSource = gameObject.AddComponent<AudioSource>();
 		this.musicSource.volume = this.musicSourceVolume;
 		this.musicSource.playOnAwake = false;
 		this.musicSource.loop = true;
-		this.ambientSource = base.gameObject.AddComponent<AudioSource>();
+		this.ambientSource = gameObject.AddComponent<AudioSource>();
 		this.ambientSource.playOnAwake = false;
 		this.ambientSource.loop = true;
 		this.ambientSource.volume = 0.7f;
-		this.animationsSource = base.gameObject.AddComponent<AudioSource>();
+		this.animationsSource = gameObject.AddComponent<AudioSource>();
 		this.animationsSource.volume = 0.7f;
 		this.animationsSource.playOnAwake = false;
 		this.animationsSource.loop = false;
-		this.missionSource = base.gameObject.AddComponent<AudioSource>();
+		this.missionSource = gameObject.AddComponent<AudioSource>();
 		this.missionSource.volume = 1f;
 		this.missionSource.playOnAwake = false;
 		this.missionSource.loop = false;
-		this.bonusSource = base.gameObject.AddComponent<AudioSource>();
+		this.bonusSource = gameObject.AddComponent<AudioSource>();
 		this.bonusSource.volume = 0.7f;
 		this.bonusSource.playOnAwake = false;
 		this.bonusSource.loop = false;
-		this.jingleSource = base.gameObject.AddComponent<AudioSource>();
+		this.jingleSource = gameObject.AddComponent<AudioSource>();
 		this.jingleSource.volume = 0.7f;
 		this.jingleSource.playOnAwake = false;
 		this.jingleSource.loop = false;
@@ -375,7 +375,7 @@ public class ZG_SoundsManager : MonoBehaviour
 		this.gameSoundsSources = new AudioSource[this.gameSourcesNumber];
 		for (int i = 0; i < this.gameSoundsSources.Length; i++)
 		{
-			this.gameSoundsSources[i] = base.gameObject.AddComponent<AudioSource>();
+			this.gameSoundsSources[i] = gameObject.AddComponent<AudioSource>();
 			this.gameSoundsSources[i].playOnAwake = false;
 			this.gameSoundsSources[i].volume = 1f;
 			this.gameSoundsSources[i].loop = false;
@@ -395,7 +395,7 @@ public class ZG_SoundsManager : MonoBehaviour
 			this.effectSounds[j] = new GameObject();
 			this.effectSounds[j].name = "EffectSound" + j.ToString();
 			// Kept across level loads with the manager, as the effect and bullet pools are.
-			UnityEngine.Object.DontDestroyOnLoad(this.effectSounds[j]);
+			DontDestroyOnLoad(this.effectSounds[j]);
 			this.effectSources[j] = this.effectSounds[j].AddComponent<AudioSource>();
 			this.effectSources[j].volume = 1f;
 			this.effectSources[j].playOnAwake = false;
@@ -425,7 +425,6 @@ public class ZG_SoundsManager : MonoBehaviour
 
 	private void Update()
 	{
-		float totalTime = TimeManager.Instance.MasterSource.TotalTime;
 		float deltaTime = TimeManager.Instance.MasterSource.DeltaTime;
 		if (this.fadeOutMusic)
 		{
