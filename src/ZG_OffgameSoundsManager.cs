@@ -33,10 +33,6 @@ public class ZG_OffgameSoundsManager : MonoBehaviour
 
 	protected float volumeToReach;
 
-	public ZG_OffgameSoundsManager()
-	{
-	}
-
 	private void PlayMusic()
 	{
 		// Skip when the interface music is already playing so a repeat call does not restart the

@@ -28,12 +28,12 @@ public class ZG_SoundsManager : MonoBehaviour
 	{
 		public Vector3 pos3D;
 
-		public ZG_SoundsManager.EffectType eType;
+		public EffectType eType;
 
-		public EffectData(Vector3 p, ZG_SoundsManager.EffectType et)
+		public EffectData(Vector3 position, EffectType effectType)
 		{
-			this.pos3D = p;
-			this.eType = et;
+			this.pos3D = position;
+			this.eType = effectType;
 		}
 	}
 
@@ -122,10 +122,6 @@ public class ZG_SoundsManager : MonoBehaviour
 	/// Size of the effect pool; further explosions are dropped while all are busy.
 	/// </summary>
 	protected int effectSoundsNum = 4;
-
-	public ZG_SoundsManager()
-	{
-	}
 
 	private void CheatMusicVolumeOff()
 	{
@@ -219,10 +215,8 @@ public class ZG_SoundsManager : MonoBehaviour
 	/// </summary>
 	public AudioSource FreeAudioSource(AudioSource[] sources)
 	{
-		AudioSource[] array = sources;
-		for (int i = 0; i < array.Length; i++)
+		foreach (AudioSource audioSource in sources)
 		{
-			AudioSource audioSource = array[i];
 			if (!audioSource.isPlaying)
 			{
 				return audioSource;
@@ -257,7 +251,7 @@ public class ZG_SoundsManager : MonoBehaviour
 		return audioSource;
 	}
 
-	private void PlayGeneralGameSound(ZG_SoundsManager.GeneralGameSounds soundType)
+	private void PlayGeneralGameSound(GeneralGameSounds soundType)
 	{
 		AudioSource audioSource = this.FreeAudioSource(this.gameSoundsSources);
 		if (audioSource != null)
@@ -266,10 +260,10 @@ public class ZG_SoundsManager : MonoBehaviour
 			// it has none.
 			switch (soundType)
 			{
-			case ZG_SoundsManager.GeneralGameSounds.ready:
+			case GeneralGameSounds.ready:
 				audioSource.clip = this.ready;
 				break;
-			case ZG_SoundsManager.GeneralGameSounds.go:
+			case GeneralGameSounds.go:
 				audioSource.clip = this.go;
 				break;
 			}
@@ -281,13 +275,12 @@ public class ZG_SoundsManager : MonoBehaviour
 	/// Only explosion sets the position and clip; the clip is picked at random from explosions,
 	/// which must not be empty.
 	/// </summary>
-	private void PlayEffectSound(ZG_SoundsManager.EffectData eData)
+	private void PlayEffectSound(EffectData eData)
 	{
 		AudioSource unusedEffectSource = this.GetUnusedEffectSource();
 		if (unusedEffectSource != null)
 		{
-			ZG_SoundsManager.EffectType eType = eData.eType;
-			if (eType == ZG_SoundsManager.EffectType.explosion)
+			if (eData.eType == EffectType.explosion)
 			{
 				// The source sits on its own GameObject so moving it places the sound in 3D space.
 				unusedEffectSource.gameObject.transform.position = eData.pos3D;
@@ -299,10 +292,8 @@ public class ZG_SoundsManager : MonoBehaviour
 
 	private AudioSource GetUnusedEffectSource()
 	{
-		AudioSource[] array = this.effectSources;
-		for (int i = 0; i < array.Length; i++)
+		foreach (AudioSource audioSource in this.effectSources)
 		{
-			AudioSource audioSource = array[i];
 			if (!audioSource.isPlaying)
 			{
 				return audioSource;
@@ -453,8 +444,7 @@ public class ZG_SoundsManager : MonoBehaviour
 				this.fadeOutSuperRunAnimation = false;
 			}
 		}
-		ZG_GameManager.GameStates gameState = this.gameManager.GameState;
-		if (gameState == ZG_GameManager.GameStates.HappySad)
+		if (this.gameManager.GameState == ZG_GameManager.GameStates.HappySad)
 		{
 			return;
 		}
