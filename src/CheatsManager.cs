@@ -123,7 +123,7 @@ public class CheatsManager : MonoBehaviour
 
 		if (Input.GetKeyDown (KeyCode.Keypad1)) {
 			// The explicit float lets receivers with a float parameter accept the value.
-			LevelRoot.Instance.BroadcastMessage ("OnNotifyHitHealthBar", (float)15 );
+			LevelRoot.Instance.BroadcastMessage ("OnNotifyHitHealthBar", 15.0f );
 		}
 		if (Input.GetKeyDown (KeyCode.Keypad2)) {
 			GameObject.FindGameObjectWithTag ("Interface").SendMessage ("AchievementFailed", false);

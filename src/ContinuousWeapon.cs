@@ -54,9 +54,8 @@ public class ContinuousWeapon : MonoBehaviour
 
 	private bool HasInfiniteAmmo {
 		get {
-			// -100 is the value that marks unlimited ammo; DecrementAmmo is skipped for it so it
-			// never changes.
-			return ammo == -100;
+			// DecrementAmmo is skipped for unlimited ammo, so it never changes.
+			return ammo == WeaponsManager.INFINITE_AMMO_AMOUNT;
 		}
 	}
 

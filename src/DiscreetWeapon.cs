@@ -70,7 +70,7 @@ public class DiscreetWeapon : MonoBehaviour
 
 	private bool HasInfiniteAmmo {
 		get {
-			return ammo == -100;
+			return ammo == WeaponsManager.INFINITE_AMMO_AMOUNT;
 		}
 	}
 

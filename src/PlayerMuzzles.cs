@@ -54,9 +54,8 @@ public class PlayerMuzzles : MonoBehaviour
 		Asserts.Assert(leftPS != null, "PlayerMuzzles - Could not find ParticleSystem component on Left Muzzle GameObject.");
 		
 		muzzleParticles = new ParticleSystem[2];
-		// Array order must match the MuzzleSide values: Right is 0, Left is 1.
-		muzzleParticles[0] = rightPS;
-		muzzleParticles[1] = leftPS;
+		muzzleParticles[(int)MuzzleSide.Right] = rightPS;
+		muzzleParticles[(int)MuzzleSide.Left] = leftPS;
 		
 		StopBothMuzzles();
 		

@@ -80,8 +80,7 @@ public class WeaponsFactory
 		default:
 			newWeapon.renderer.material.color = Color.cyan;
 			discreetWeapon = newWeapon.AddComponent<DiscreetWeapon>();
-			// The first argument, -100, equals WeaponsManager.INFINITE_AMMO_AMOUNT.
-			discreetWeapon.SetupWeapon(-100, 6.0f, 0.08f, 10, true, false, 0.05f, 0.1f);
+			discreetWeapon.SetupWeapon(WeaponsManager.INFINITE_AMMO_AMOUNT, 6.0f, 0.08f, 10, true, false, 0.05f, 0.1f);
 			discreetWeapon.SetupFakeBullet(weaponsManager.FakeBulletPrefab);
 			break;
 		

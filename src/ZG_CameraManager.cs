@@ -20,9 +20,9 @@ public class ZG_CameraManager : MonoBehaviour
         newHappy = 9
     }
 
-    public ZG_CameraManager.CamStates CamState
+    public CamStates CamState
     {
-        get { return (ZG_CameraManager.CamStates)camFsm.State; }
+        get { return (CamStates)camFsm.State; }
     }
 
     protected FiniteStateMachine camFsm;
@@ -62,7 +62,7 @@ public class ZG_CameraManager : MonoBehaviour
 
     void OnSlideShow()
     {
-        camFsm.State = (int)ZG_CameraManager.CamStates.slideshow;
+        camFsm.State = (int)CamStates.slideshow;
     }
 
     /// <summary>
@@ -76,14 +76,14 @@ public class ZG_CameraManager : MonoBehaviour
         {
             isOnGround = false;
             isFinished = false;
-            camFsm.State = (int)ZG_CameraManager.CamStates.happy;
+            camFsm.State = (int)CamStates.happy;
         }
     }
 
     void OnFinished()
     {
         isFinished = true;
-        camFsm.State = (int)ZG_CameraManager.CamStates.newHappy;
+        camFsm.State = (int)CamStates.newHappy;
     }
 
     void OnStartSlideShow()
@@ -97,7 +97,7 @@ public class ZG_CameraManager : MonoBehaviour
         // message throws.
         if (gameManager.GameOverType == ZG_GameManager.GameOverTypes.DieVictory)
         {
-            InterpolateToState(ZG_CameraManager.CamStates.slide, 0.5f);
+            InterpolateToState(CamStates.slide, 0.5f);
         }
     }
 
@@ -105,19 +105,19 @@ public class ZG_CameraManager : MonoBehaviour
     {
         if (gameManager.GameOverType == ZG_GameManager.GameOverTypes.DieVictory)
         {
-            InterpolateToState(ZG_CameraManager.CamStates.slide, 0.2f);
+            InterpolateToState(CamStates.slide, 0.2f);
         }
     }
 
     void OnFollowCamera()
     {
-        camFsm.State = (int)ZG_CameraManager.CamStates.follow;
+        camFsm.State = (int)CamStates.follow;
     }
 
     void OnGrabDuringSlide()
     {
         this.gameObject.SendMessage("OnResetPivot");
-        InterpolateToState(ZG_CameraManager.CamStates.follow, 0.2f);
+        InterpolateToState(CamStates.follow, 0.2f);
     }
 
     void OnPlayerOnGround()
@@ -140,7 +140,7 @@ public class ZG_CameraManager : MonoBehaviour
     {
         if (gameManager.GameOverType == ZG_GameManager.GameOverTypes.DieVictory)
         {
-            InterpolateToState(ZG_CameraManager.CamStates.respawn, 0.3f);
+            InterpolateToState(CamStates.respawn, 0.3f);
         }
         // OnRespawn is broadcast and the fade-in starts whatever the game-over type, and only the
         // camera change depends on DieVictory.
@@ -148,12 +148,12 @@ public class ZG_CameraManager : MonoBehaviour
         GameObject.FindGameObjectWithTag("Interface").SendMessage("StartFade", new UIFader.FadeMessage(UIFader.FadeType.FadeIn, 0.5f, null));
     }
 
-    protected void InterpolateToState(ZG_CameraManager.CamStates camState, float interpolateInTime)
+    protected void InterpolateToState(CamStates camState, float interpolateInTime)
     {
         // If an interpolation is already running, the machine first jumps to its pending target.
         // The new interpolation then starts from that state rather than from a point partway
         // through.
-        if (camFsm.State == (int)ZG_CameraManager.CamStates.interpolate)
+        if (camFsm.State == (int)CamStates.interpolate)
         {
             camFsm.State = interpolateState.NextStateId;
         }
@@ -161,10 +161,10 @@ public class ZG_CameraManager : MonoBehaviour
         interpolateState.InterpolateInTime = interpolateInTime;
         // NextStateId and InterpolateInTime must be set before the state change, because the
         // interpolate state takes its target and duration when it is entered.
-        camFsm.State = (int)ZG_CameraManager.CamStates.interpolate;
+        camFsm.State = (int)CamStates.interpolate;
     }
 
-	public void StartInterpolation ( ZG_CameraManager.CamStates camState, float interTime )
+	public void StartInterpolation ( CamStates camState, float interTime )
 	{
 	}
 }

@@ -61,7 +61,7 @@ public class ZG_GameManager : MonoBehaviour
 				return 0;
 
 			// Truncates: 2 hits from 3 shots gives 66.
-			return ( int )( ( ( float ) shotHitsInLevel / ( float )shotsInLevel ) * 100.0f );
+			return ( int )( ( ( float )shotHitsInLevel / shotsInLevel ) * 100.0f );
 		}
 	}
 

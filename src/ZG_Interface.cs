@@ -444,7 +444,7 @@ public class ZG_Interface : FiniteStateMachine
         mcLangFlags.addEventListener(MouseEvent.MOUSE_LEAVE, OnLangLeave);
         
         // True when the checked language is anything other than "en".
-        bool ballLanguageNE = Localizations.Instance.CheckValidLanguage(Localizations.Instance.mcLanguage).Equals("en") ? !true : !false;
+        bool ballLanguageNE = !Localizations.Instance.CheckValidLanguage(Localizations.Instance.mcLanguage).Equals("en");
 
 
         switch (langSelType) {
@@ -920,9 +920,9 @@ public class ZG_Interface : FiniteStateMachine
         // example, 5 glyphs of 8 px with spacing 1 give 45 + 16 = 61.
         int width = (int)(textWidth + margin + 10);
 
-        float flashWidth = (float)width;
+        float flashWidth = width;
 
-        flashWidth = Mathf.RoundToInt((float)flashWidth);
+        flashWidth = Mathf.RoundToInt(flashWidth);
 
         mcCenter.scaleX = 1;
         mcCenter.scaleX = (flashWidth - (mcLeft.width * leftMult * 2)) * 0.5f;
@@ -930,7 +930,7 @@ public class ZG_Interface : FiniteStateMachine
         // The left cap overlaps the center piece by 1 px.
         mcLeft.x = mcCenter.x - (mcCenter.width * 0.5f + mcLeft.width) + 1;   // 1 px overlap for flash artifacts
         tfLabel.x = mcLeft.x + mcLeft.width * leftMult;
-        tfLabel.width = (float)width;
+        tfLabel.width = width;
     }
 
     private void UpdateScore(int score)

@@ -27,7 +27,7 @@ namespace com.norronor
 		{
 			get
 			{				
-				return _userDetails == null ? false : true;
+				return _userDetails != null;
 			}
 		}
 	}
