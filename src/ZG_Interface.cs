@@ -193,7 +193,7 @@ public class ZG_Interface : FiniteStateMachine
     protected int tryAgainButtonWidth = 140;
     protected bool isFirstRewardUpdate = true;
     protected int submittedScore;
-    protected float cheatTimer = -1;
+    protected float continueButtonsTimer = -1;
     #endregion
 
     #region ingame vars
@@ -255,9 +255,9 @@ public class ZG_Interface : FiniteStateMachine
 
     // bomb flyier
 
-    protected float mcBombFlyierTimer = -1;
+    protected float bombFlyierTimer = -1;
 
-    protected float mcBombFlyierTime = 20;
+    protected float bombFlyierTime = 20;
 
     // mcSideMission MovieClip
     protected MovieClip mcSideMission;
@@ -552,23 +552,23 @@ public class ZG_Interface : FiniteStateMachine
 
     private void MultilanguageExec() {
         // In menu mode, a click that lands on no flag closes the flag menu.
-        if(Input.GetMouseButtonDown(0) && langSelType == LangSelectorType.menu && !NotLangSelected() && !mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible){
+        if(Input.GetMouseButtonDown(0) && langSelType == LangSelectorType.menu && !IsLangFlagHovered() && !mcLangFlags.getChildByName<MovieClip>("mcFlagOver").visible){
             mcFlagMenuAnim.gotoAndStop("end");
             mcFlagMenuAnim.visible = false;
         }
     }
 
     /// <summary>
-    /// Returns true when any flag in the list is hovered, despite the name.
+    /// Returns true when any flag in the list is hovered.
     /// </summary>
-    private bool NotLangSelected() {
-        bool aux = false;
+    private bool IsLangFlagHovered() {
+        bool hovered = false;
         for(int i = 0; i < mcLang.Length; i++) {
             if(mcLang[i].getChildByName<MovieClip>("mcFlagOver").visible) {
-                aux = true;
+                hovered = true;
             }
         }
-        return aux;
+        return hovered;
     }
 
 	// OnLang - controls all buttons regarding the language selection for every type (menu, popup)
@@ -801,9 +801,9 @@ public class ZG_Interface : FiniteStateMachine
     }
 
     // forces a level end (terminal combination)
-    private void GoToRewardCheat(int s)
+    private void GoToRewardCheat(int page)
     {
-        switch(s){
+        switch(page){
             case 1:
                 State = RewardPage;
                 break;
@@ -951,7 +951,7 @@ public class ZG_Interface : FiniteStateMachine
         mcBombIcon.gotoAndStop(1);
 
         // reset timer
-        mcBombFlyierTimer = mcBombFlyierTime;
+        bombFlyierTimer = bombFlyierTime;
     }
 
     private void OnBombDropped()
@@ -959,7 +959,7 @@ public class ZG_Interface : FiniteStateMachine
         mcBombIcon.gotoAndStop(2);
 
         // set expire time to a fast one
-        mcBombFlyierTimer = 1.0f;
+        bombFlyierTimer = 1.0f;
     }
 
     public void SetState(int state)
@@ -1228,12 +1228,12 @@ public class ZG_Interface : FiniteStateMachine
         stage.addChild(mcStartpageAnim);
         stage.addChild(mcStartpage);
         InitMultilinguageInterface();
-        var svolatiBottom = mcStartpage.getChildByName<MovieClip>("mcMenuButtons");
+        var mcMenuButtons = mcStartpage.getChildByName<MovieClip>("mcMenuButtons");
         mcSPUIelements = mcStartpage.getChildByName<MovieClip>("mcSPUIelements");
         btHighscore = mcSPUIelements.getChildByName<MovieClip>("btHighscore");
-        btPlaySP = svolatiBottom.getChildByName<MovieClip>("btPlaySP");
-        btContinueSP = svolatiBottom.getChildByName<MovieClip>("btContinueSP");
-        btMoreGames = svolatiBottom.getChildByName<MovieClip>("btMoreGames");
+        btPlaySP = mcMenuButtons.getChildByName<MovieClip>("btPlaySP");
+        btContinueSP = mcMenuButtons.getChildByName<MovieClip>("btContinueSP");
+        btMoreGames = mcMenuButtons.getChildByName<MovieClip>("btMoreGames");
         btMoreGames.mouseChildrenEnabled = true;
 
         localizationUtils.AddTranslationButton(btPlaySP, "{sp_play}", OnBtPlaySPRelease, LocalizedButton.Alignment.center, true);
@@ -1423,16 +1423,16 @@ public class ZG_Interface : FiniteStateMachine
         btContinue = mcPopupOffgame.getChildByName<MovieClip>("btRewardContinue");
         localizationUtils.AddTranslationButton(btContinue, "{sp_continue}", OnBtContinueRelease, LocalizedButton.Alignment.left, true);
 
-        int current_score = gameManager.Score;
+        int currentScore = gameManager.Score;
         // interfaceHealthValue is only refreshed by OnSyncFakeToHealth, and OnIngameEnter sets it
         // to 1, so the energy shown is whatever the last sync left.
         int energyLeft = (int)interfaceHealthValue;
         int energyScore = energyLeft * 10;
         int accuracyScore = gameManager.Accuracy * 10;
 
-        int total = current_score + energyScore + accuracyScore + sideMissionScore;
+        int total = currentScore + energyScore + accuracyScore + sideMissionScore;
 
-        tfCurrentScore.text = current_score.ToString();
+        tfCurrentScore.text = currentScore.ToString();
         tfAccuracyValue.text = gameManager.Accuracy + "%";
         tfAccuracyScore.text = accuracyScore.ToString();
         tfEnergyValue.text = energyLeft + "%";
@@ -1547,15 +1547,15 @@ public class ZG_Interface : FiniteStateMachine
             GameObject.FindGameObjectWithTag("GameManagers").SendMessage("SaveHighscore", submittedScore);
 
             // WORKAROUND to check the continue button visibility delay 3secs
-            cheatTimer = TimeManager.Instance.MasterSource.TotalTime;
+            continueButtonsTimer = TimeManager.Instance.MasterSource.TotalTime;
             isFirstRewardUpdate = false;
         }
 
-        // cheatTimer of -1 means inactive. The retry button appears 3 s of master time after the
-        // screen opens.
-        if (cheatTimer > 0 && TimeManager.Instance.MasterSource.TotalTime - cheatTimer >= 3) // 3 secs
+        // continueButtonsTimer of -1 means inactive. The retry button appears 3 s of master time
+        // after the screen opens.
+        if (continueButtonsTimer > 0 && TimeManager.Instance.MasterSource.TotalTime - continueButtonsTimer >= 3) // 3 secs
         {
-            cheatTimer = -1;
+            continueButtonsTimer = -1;
             btTryAgain.visible = true;
         }
 
@@ -1574,7 +1574,7 @@ public class ZG_Interface : FiniteStateMachine
         mcRewAnimFlare = null;
         mcOffgameHelp = null;
         Debug.Log("ON REWARD EXIT");
-        cheatTimer = -1;
+        continueButtonsTimer = -1;
     }
 
     private void OnBtTryAgainRelease(CEvent evt)
@@ -1637,7 +1637,7 @@ public class ZG_Interface : FiniteStateMachine
         isFirstRewardUpdate = true;
 
         // WORKAROUND to check the continue button visibility delay 3secs
-        cheatTimer = TimeManager.Instance.MasterSource.TotalTime;
+        continueButtonsTimer = TimeManager.Instance.MasterSource.TotalTime;
     }
 
     private void OnFinalRewardExec(FSMObject self, float time)
@@ -1650,9 +1650,9 @@ public class ZG_Interface : FiniteStateMachine
             isFirstRewardUpdate = false;
         }
 
-        if (cheatTimer > 0 && TimeManager.Instance.MasterSource.TotalTime - cheatTimer >= 3) // 3 secs
+        if (continueButtonsTimer > 0 && TimeManager.Instance.MasterSource.TotalTime - continueButtonsTimer >= 3) // 3 secs
         {
-            cheatTimer = -1;
+            continueButtonsTimer = -1;
             btPlayAgain.visible = true;
         }
 
@@ -1671,7 +1671,7 @@ public class ZG_Interface : FiniteStateMachine
         mcRewAnimFlare = null;
         mcOffgameHelp = null;
         offgameSoundsManager.SendMessage("StopJingleSource");
-        cheatTimer = -1;
+        continueButtonsTimer = -1;
     }
 
     private void OnBtPlayAgainRelease(CEvent evt)
@@ -1710,7 +1710,7 @@ public class ZG_Interface : FiniteStateMachine
         soundsManager.SendMessage("PlayIngameMusic");
         soundsManager.SendMessage("PlayAmbientSounds");
 
-        // projectiles
+        // flyiers
         flyiersList = new List<MovieClip>();
 
         // mcNorronorLogo
@@ -1908,12 +1908,12 @@ public class ZG_Interface : FiniteStateMachine
         }
 
         // bomb flyier
-        if (mcBombFlyierTimer >= 0 && mcBombIcon.currentFrame == 1)
+        if (bombFlyierTimer >= 0 && mcBombIcon.currentFrame == 1)
         {
-            mcBombFlyierTimer -= TimeManager.Instance.MasterSource.DeltaTime;
-            if (mcBombFlyierTimer < 0 && !almostDoneMessageSent)
+            bombFlyierTimer -= TimeManager.Instance.MasterSource.DeltaTime;
+            if (bombFlyierTimer < 0 && !almostDoneMessageSent)
             {
-                mcBombFlyierTimer = mcBombFlyierTime;
+                bombFlyierTimer = bombFlyierTime;
                 CreateFlyier(new FlyiersOptions(FlyiersOptions.FlyierType.Blast, "{help4}", (int)(Screen.width * 0.5f), 0));
             }
         }
@@ -1944,10 +1944,10 @@ public class ZG_Interface : FiniteStateMachine
         // ingame extra
         if (flyiersList.Count > 0)
         {
-            foreach (MovieClip projectile in flyiersList)
+            foreach (MovieClip flyier in flyiersList)
             {
-                projectile.visible = false;
-                stage.removeChild(projectile);
+                flyier.visible = false;
+                stage.removeChild(flyier);
             }
         }
         flyiersList.Clear();
@@ -2099,10 +2099,10 @@ public class ZG_Interface : FiniteStateMachine
     /// </summary>
     public void ShowPopup(string name)
     {
-        LinkedListNode<string >aux = popups.Find(name);
-        if(aux != null) {
-            popups.Remove(aux);
-            popups.AddLast(aux);
+        LinkedListNode<string> node = popups.Find(name);
+        if(node != null) {
+            popups.Remove(node);
+            popups.AddLast(node);
             ShowPopup(name, false);
         }
         else {
@@ -2125,10 +2125,10 @@ public class ZG_Interface : FiniteStateMachine
             return null;
         }
 
-        var aux = popups.Last.Value;
+        var popup = popups.Last.Value;
         popups.RemoveLast();
         mcPopupIngame.visible = false;
-        switch (aux)
+        switch (popup)
         {
             case "paused":
                 btPlayPopup.visible = false;
@@ -2142,13 +2142,13 @@ public class ZG_Interface : FiniteStateMachine
                 mcPopupTutorial.visible = false;
                 break;
         }
-        if (!IsAPopupTutorial(aux))
+        if (!IsAPopupTutorial(popup))
         {
             TimeManager.Instance.MasterSource.Resume();
             PlayAnimatedMovieClips();
         }
 
-        if (IsAPopupTutorial(aux))
+        if (IsAPopupTutorial(popup))
         {
             EnableBtnHelp(true);
             Screen.showCursor = true;
@@ -2167,7 +2167,7 @@ public class ZG_Interface : FiniteStateMachine
             player.SendMessage("ReturnFromPause");
         }
 
-        return aux;
+        return popup;
     }
 
     // the tutorial popup
@@ -2282,18 +2282,18 @@ public class ZG_Interface : FiniteStateMachine
     private void PauseFlyiers()
     {
         if (flyiersList.Count > 0)
-            foreach (MovieClip projectile in flyiersList)
+            foreach (MovieClip flyier in flyiersList)
             {
-                projectile.stop();
+                flyier.stop();
             }
     }
 
     private void UnpauseFlyiers()
     {
         if (flyiersList.Count > 0)
-            foreach (MovieClip projectile in flyiersList)
+            foreach (MovieClip flyier in flyiersList)
             {
-                projectile.play();
+                flyier.play();
             }
     }
 
@@ -2424,12 +2424,12 @@ public class ZG_Interface : FiniteStateMachine
     #endregion
     #region weapon interface
     // called when a weapon changes from the weapons manager
-    private void OnWeaponChanged(WeaponsManager.WeaponType t)
+    private void OnWeaponChanged(WeaponsManager.WeaponType type)
     {
-        switch (t)
+        switch (type)
         {
             case WeaponsManager.WeaponType.Default:
-                mcBarWeapon.gotoAndStop(t.ToString());
+                mcBarWeapon.gotoAndStop(type.ToString());
                 break;
             case WeaponsManager.WeaponType.Bomb:
                 mcBarWeapon.gotoAndStop("Other");
@@ -2438,15 +2438,15 @@ public class ZG_Interface : FiniteStateMachine
                 CreateFlyier(new FlyiersOptions(FlyiersOptions.FlyierType.Score, "{help4}", (int)(Screen.width * 0.5f), (int)(Screen.height * 0.25f)));
                 break;
         }
-        mcCrosshair.gotoAndStop(t.ToString());
-        mcIcoWeapon.gotoAndStop(t.ToString());
+        mcCrosshair.gotoAndStop(type.ToString());
+        mcIcoWeapon.gotoAndStop(type.ToString());
     }
     // updates ammo switch movieclip for bomb weapon
     private void UpdateWeaponInterface()
     {
         // Ammo frame = totalFrames * ammo / max. For example, 100 * 3 / 10 = 30.
-        int fr = (int)(mcAmmoBar.totalFrames * weaponManager.CurrentWeaponAmmo / weaponManager.CurrentWeaponMaxAmmo);
-        mcAmmoBar.gotoAndStop(fr);
+        int ammoFrame = (int)(mcAmmoBar.totalFrames * weaponManager.CurrentWeaponAmmo / weaponManager.CurrentWeaponMaxAmmo);
+        mcAmmoBar.gotoAndStop(ammoFrame);
     }
     // this method changes the color of the crosshair depending on collider below it
     private void CrosshairOnEnemy(bool isOnEnemy)
