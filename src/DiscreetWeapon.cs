@@ -269,9 +269,9 @@ public class DiscreetWeapon : MonoBehaviour
 		// position of the tracer.
 		Vector3 pos = transform.position + new Vector3(-0.15f, 0, 0);
 
-		Vector3 d = Vector3.Normalize(aimInfo.AimedPoint - pos);
+		Vector3 direction = Vector3.Normalize(aimInfo.AimedPoint - pos);
 
-		pos += (d*6);
+		pos += (direction*6);
 
 		GameObject go = Instantiate(fakeBulletPrefab) as GameObject;
 		go.transform.position = pos;

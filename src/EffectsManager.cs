@@ -108,17 +108,17 @@ public class EffectsManager : MonoBehaviour {
 	
 	private GameObject InstantiateEffect(EffectType type)
 	{
-		GameObject prefab = (GameObject)Instantiate(EffectTypeToPrefab(type), Vector3.zero, Quaternion.identity); 
+		GameObject effect = (GameObject)Instantiate(EffectTypeToPrefab(type), Vector3.zero, Quaternion.identity); 
 		// Names are the type plus a per-type index, for example Sparks_0, Sparks_1.
-		prefab.name = type.ToString() + "_" + instancesCountersByType[type];
-		EffectBehaviour behaviour = prefab.AddComponent<EffectBehaviour>();
+		effect.name = type.ToString() + "_" + instancesCountersByType[type];
+		EffectBehaviour behaviour = effect.AddComponent<EffectBehaviour>();
 		behaviour.effectType = type;
 		
 		
-		DontDestroyOnLoad(prefab);
+		DontDestroyOnLoad(effect);
 		
 		instancesCountersByType[type] = instancesCountersByType[type] + 1;
-		return prefab;
+		return effect;
 	}
 	
 	private bool IsEffectPrefabAvailable(EffectType type)

@@ -144,7 +144,7 @@ public class Enemy : MonoBehaviour
     
 	protected void SmoothLookAt()
 	{		
-		float speed = 10.0f;
+		float rotationSpeed = 10.0f;
 		if(null == rotatingPart)
 			return;
 		
@@ -152,7 +152,7 @@ public class Enemy : MonoBehaviour
 
 		Quaternion rotation = Quaternion.LookRotation(relativePos);
 
-		rotatingPart.rotation = Quaternion.Slerp(rotatingPart.rotation,rotation,TimeManager.Instance.MasterSource.DeltaTime * speed);
+		rotatingPart.rotation = Quaternion.Slerp(rotatingPart.rotation,rotation,TimeManager.Instance.MasterSource.DeltaTime * rotationSpeed);
 	}
 	
 	protected void StartDeceleration(float dist)
@@ -436,10 +436,10 @@ public class Enemy : MonoBehaviour
         public EnemyManager.EnemyClasses enemyClass;
         public Vector3 enemyPosition;
 
-        public EnemyDatas(EnemyManager.EnemyClasses ec, Vector3 ep)
+        public EnemyDatas(EnemyManager.EnemyClasses enemyClass, Vector3 enemyPosition)
         {
-            enemyClass = ec;
-            enemyPosition = ep;
+            this.enemyClass = enemyClass;
+            this.enemyPosition = enemyPosition;
         }
     }
 	

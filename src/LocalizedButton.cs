@@ -148,16 +148,16 @@ public class LocalizedButton {
 		
 		////////////// TEXT AUTO WIDTH /////////////////
 		float spacing = textfield.textFormat.letterSpacing;
-		float totalTextHeight = 0;
+		float totalTextWidth = 0;
 		
 		for(int i = 0; i < str.Length; i++)
 		{
 			// Width is glyph width plus letter spacing per character. For example, 5 glyphs of 10
 			// with spacing 1 give 55, and adding 16 padding gives 71.
-			totalTextHeight += textfield.getGlyph(str[i]).charWidth + spacing;
+			totalTextWidth += textfield.getGlyph(str[i]).charWidth + spacing;
 		}
 		
-		int textWidth = (int)(totalTextHeight + textXOffset + 10);
+		int textWidth = (int)(totalTextWidth + textXOffset + 10);
 		float totalWidthSize;
 		if(arrow)
 			totalWidthSize = textWidth + arrowMc.width;

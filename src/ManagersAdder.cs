@@ -9,10 +9,10 @@ public class ManagersAdder : MonoBehaviour {
 	protected bool firstFrame = true;
 	
 	void Awake () {
-		GameObject inter = GameObject.FindGameObjectWithTag("Interface");
+		GameObject interfaceObject = GameObject.FindGameObjectWithTag("Interface");
 		
 		// Fade setup is requested in Awake, before any Start runs.
-		inter.SendMessage("InitFade");
+		interfaceObject.SendMessage("InitFade");
 	}
 	
 	void Start () {

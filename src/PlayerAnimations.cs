@@ -161,8 +161,6 @@ public class PlayerAnimations : MonoBehaviour
 			
 			playerAnim["TurnRight"].layer = 0;
 			playerAnim["TurnRight"].speed = 1.25f;
-			playerAnim["TurnRight"].layer = 0;
-			playerAnim["TurnRight"].speed = 1.25f;
 			
 			playerAnim["LoopStart"].layer = 0;
 			playerAnim["LoopStart"].speed = 1.0f;
@@ -174,7 +172,7 @@ public class PlayerAnimations : MonoBehaviour
 			playerAnim["Dead"].speed = 1.1f;
 			
 			//Register all FSM states
-			AddState(AnimState.Void, (AnimationsFSM a, float b) => {}, (AnimationsFSM a, float b) => {}, (AnimationsFSM a, float b) => {});
+			AddState(AnimState.Void, (AnimationsFSM self, float time) => {}, (AnimationsFSM self, float time) => {}, (AnimationsFSM self, float time) => {});
 			AddState(AnimState.Idle, OnIdleEnter, OnIdleExec, OnIdleExit);
 			AddState(AnimState.Turn, OnTurnEnter, OnTurnExec, OnTurnExit);
 			AddState(AnimState.Hit, OnHitEnter, OnHitExec, OnHitExit);

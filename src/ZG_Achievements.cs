@@ -153,13 +153,13 @@ public class ZG_Achievements : MonoBehaviour
         int levelId = interfaces.LevelID;
         // The dictionary for the current level is looked up on every frame. Each level holds a
         // single achievement type, so at most one of the blocks below runs.
-        Dictionary<AchievementType, AchievementInfo> actCheckedAchievemenst = achievementsList[levelId];
+        Dictionary<AchievementType, AchievementInfo> levelAchievements = achievementsList[levelId];
 
         if (gameManager.GameState == ZG_GameManager.GameStates.Running)
         {
             AchievementInfo info;
              
-            if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_DRONES, out info))
+            if (levelAchievements.TryGetValue(AchievementType.ALL_DRONES, out info))
             {
                 // When a level spawns no drones, the kill count already matches the zero total on
                 // the first Running frame, so the achievement is awarded at once.
@@ -172,7 +172,7 @@ public class ZG_Achievements : MonoBehaviour
                 }
             }
 
-            if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_TURRETS, out info))
+            if (levelAchievements.TryGetValue(AchievementType.ALL_TURRETS, out info))
             {
                 if (!info.done && turretsKilled == gameManager.NumberOfTurrets)
                 {
@@ -182,7 +182,7 @@ public class ZG_Achievements : MonoBehaviour
                 }
             }
 
-            if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_SCORE_BONUS, out info))
+            if (levelAchievements.TryGetValue(AchievementType.ALL_SCORE_BONUS, out info))
             {
 				// This is checked only after OnFinished has set levelFinished. bonusCheck is
 				// cleared whatever the result, so the count is compared a single time per run.
@@ -198,7 +198,7 @@ public class ZG_Achievements : MonoBehaviour
 				}
             }
 
-            if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_FIRE, out info))
+            if (levelAchievements.TryGetValue(AchievementType.NO_FIRE, out info))
             {
 				// The player must have finished the level without shooting and must not be dead.
 				// OnPlayerIsShooting clears shootCheck on the first shot.
@@ -209,7 +209,7 @@ public class ZG_Achievements : MonoBehaviour
 				}
             }
 
-            if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES, out info))
+            if (levelAchievements.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES, out info))
             {
 				if (!info.done && kamikazesKilled == gameManager.NumberOfKamikazes) 
 				{
@@ -218,7 +218,7 @@ public class ZG_Achievements : MonoBehaviour
 				}
             }
 
-            if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_ENERGY_PACK, out info))
+            if (levelAchievements.TryGetValue(AchievementType.NO_ENERGY_PACK, out info))
             {
 				// healthCheck is cleared by OnPlayerHealthLow, so the award is granted only if
 				// that message never arrived during the run.
@@ -229,7 +229,7 @@ public class ZG_Achievements : MonoBehaviour
 				}
             }
 
-            if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_COLLISIONS, out info))
+            if (levelAchievements.TryGetValue(AchievementType.NO_COLLISIONS, out info))
             {
 				if (!info.done && levelFinished && hitCheck)
 				{
@@ -263,9 +263,9 @@ public class ZG_Achievements : MonoBehaviour
     /// </summary>
     public bool IsAchievementDone(int levelId, AchievementType achievementType)
     {
-        Dictionary<AchievementType, AchievementInfo> actCheckedAchievemenst = achievementsList[levelId];
+        Dictionary<AchievementType, AchievementInfo> levelAchievements = achievementsList[levelId];
         AchievementInfo achievementInfo;
-        if( actCheckedAchievemenst.TryGetValue(achievementType, out achievementInfo) )
+        if( levelAchievements.TryGetValue(achievementType, out achievementInfo) )
         {
             return achievementInfo.done;
         }
@@ -279,9 +279,9 @@ public class ZG_Achievements : MonoBehaviour
     /// </summary>
     public float GetAchievementTargetValue(int levelId, AchievementType achievementType)
     {
-        Dictionary<AchievementType, AchievementInfo> actCheckedAchievemenst = achievementsList[levelId];
+        Dictionary<AchievementType, AchievementInfo> levelAchievements = achievementsList[levelId];
         AchievementInfo achievementInfo;
-        if( actCheckedAchievemenst.TryGetValue(achievementType, out achievementInfo) )
+        if( levelAchievements.TryGetValue(achievementType, out achievementInfo) )
         {
             return achievementInfo.value;
         }
@@ -402,9 +402,9 @@ public class ZG_Achievements : MonoBehaviour
 
 		int levelId = interfaces.LevelID;
 		DebugLog("ACHIEVEMENTS LEVEL ID = " + levelId);
-		Dictionary<AchievementType, AchievementInfo> actCheckedAchievemenst = achievementsList[levelId];
+		Dictionary<AchievementType, AchievementInfo> levelAchievements = achievementsList[levelId];
 		AchievementInfo achievementInfo;
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_DRONES, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_DRONES, out achievementInfo))
         {
             achievementInfo.done = false;
             DebugLog("@@@@@@ Initialize Achievement ALL_DRONES");
@@ -417,7 +417,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-		if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_TURRETS, out achievementInfo))
+		if (levelAchievements.TryGetValue(AchievementType.ALL_TURRETS, out achievementInfo))
         {
             achievementInfo.done = false;
             DebugLog("@@@@@@ Initialize Achievement ALL_TURRETS");
@@ -430,7 +430,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-		if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_SCORE_BONUS, out achievementInfo))
+		if (levelAchievements.TryGetValue(AchievementType.ALL_SCORE_BONUS, out achievementInfo))
         {
             bonusCheck = false;
             achievementInfo.done = false;
@@ -463,7 +463,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-		if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_FIRE, out achievementInfo))
+		if (levelAchievements.TryGetValue(AchievementType.NO_FIRE, out achievementInfo))
         {
             achievementInfo.done = false;
             DebugLog("@@@@@@ Initialize Achievement NO_FIRE");
@@ -474,7 +474,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-		if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES , out achievementInfo))
+		if (levelAchievements.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES , out achievementInfo))
         {
             achievementInfo.done = false;
             DebugLog("@@@@@@ Initialize Achievement ALL_EXPLOSIVE_DRONES");
@@ -486,7 +486,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-		if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_COLLISIONS, out achievementInfo))
+		if (levelAchievements.TryGetValue(AchievementType.NO_COLLISIONS, out achievementInfo))
         {
             achievementInfo.done = false;
             DebugLog("@@@@@@ Initialize Achievement NO_COLLISIONS");
@@ -497,7 +497,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-		if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_ENERGY_PACK, out achievementInfo))
+		if (levelAchievements.TryGetValue(AchievementType.NO_ENERGY_PACK, out achievementInfo))
         {
             achievementInfo.done = false;
             DebugLog("@@@@@@ Initialize Achievement NO_ENERGY_PACK");
@@ -601,10 +601,10 @@ public class ZG_Achievements : MonoBehaviour
 	public void GoToRewardCheatWithAchievDone()
     {
 		int levelId = interfaces.LevelID;
-		Dictionary<AchievementType, AchievementInfo> actCheckedAchievemenst = achievementsList[levelId];
+		Dictionary<AchievementType, AchievementInfo> levelAchievements = achievementsList[levelId];
 		AchievementInfo achievementInfo;
 		
-		if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_DRONES, out achievementInfo))
+		if (levelAchievements.TryGetValue(AchievementType.ALL_DRONES, out achievementInfo))
         {
 
             if (!achievementInfo.done)
@@ -614,7 +614,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_TURRETS, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_TURRETS, out achievementInfo))
         {
             if (!achievementInfo.done)
             {
@@ -623,7 +623,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_SCORE_BONUS, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_SCORE_BONUS, out achievementInfo))
         {
             if (!achievementInfo.done)
             {
@@ -632,7 +632,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_FIRE, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.NO_FIRE, out achievementInfo))
         {
             if (!achievementInfo.done)
             {
@@ -641,7 +641,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES, out achievementInfo))
         {
             if (!achievementInfo.done)
             {
@@ -650,7 +650,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_ENERGY_PACK, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.NO_ENERGY_PACK, out achievementInfo))
         {
             if (!achievementInfo.done)
             {
@@ -659,7 +659,7 @@ public class ZG_Achievements : MonoBehaviour
             }
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_COLLISIONS, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.NO_COLLISIONS, out achievementInfo))
         {
             if (!achievementInfo.done)
             {
@@ -672,10 +672,10 @@ public class ZG_Achievements : MonoBehaviour
     void ResetAchievements()
     {
         int levelId = interfaces.LevelID;
-        Dictionary<AchievementType, AchievementInfo> actCheckedAchievemenst = achievementsList[levelId];
+        Dictionary<AchievementType, AchievementInfo> levelAchievements = achievementsList[levelId];
         AchievementInfo achievementInfo;
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_SCORE_BONUS, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_SCORE_BONUS, out achievementInfo))
         {
             bonusCheck = true;
             // bonusCheck is turned back on here, and it is recomputed by OnLevelStarted, which
@@ -685,33 +685,33 @@ public class ZG_Achievements : MonoBehaviour
             currentBonus = 0;
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_DRONES, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_DRONES, out achievementInfo))
         {
             achievementInfo.done = !achievementAllDronesToDo;
             velox = 0;
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_FIRE, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.NO_FIRE, out achievementInfo))
         {
             achievementInfo.done = !achievementNoFireToDo;
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_TURRETS, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_TURRETS, out achievementInfo))
         {
             achievementInfo.done = !achievementAllTurretsToDo;
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.ALL_EXPLOSIVE_DRONES, out achievementInfo))
         {
             achievementInfo.done = !achievementAllExplosiveDronesToDo;
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_COLLISIONS, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.NO_COLLISIONS, out achievementInfo))
         {
             achievementInfo.done = !achievementNoCollisionToDo;
         }
 
-        if (actCheckedAchievemenst.TryGetValue(AchievementType.NO_ENERGY_PACK, out achievementInfo))
+        if (levelAchievements.TryGetValue(AchievementType.NO_ENERGY_PACK, out achievementInfo))
         {
             achievementInfo.done = !achievementNoEnergyPackToDo;
         }

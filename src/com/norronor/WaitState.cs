@@ -8,11 +8,11 @@ namespace com.norronor
 		public class WaitState : State
 		{
 			/// <summary>
-			/// Waits t seconds after each Enter, then asks the machine to switch to nextStateId.
+			/// Waits waitTime seconds after each Enter, then asks the machine to switch to nextStateId.
 			/// </summary>
-			public WaitState(string id, StateMachine stateMachine, float t, string nextStateId) : base(id, stateMachine)
+			public WaitState(string id, StateMachine stateMachine, float waitTime, string nextStateId) : base(id, stateMachine)
 			{
-				_waitTime = t;
+				_waitTime = waitTime;
 				_nextStateId = nextStateId;
 			}
 			
