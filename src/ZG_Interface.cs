@@ -198,7 +198,7 @@ public class ZG_Interface : FiniteStateMachine
 
     #region ingame vars
     // interface
-    protected pumpkin.display.MovieClip mcIngame;
+    protected MovieClip mcIngame;
 
     protected MovieClip mcProgressBar;
 

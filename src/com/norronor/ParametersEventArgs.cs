@@ -1,5 +1,4 @@
 using System;
-using com.norronor;
 
 namespace com.norronor
 {
@@ -8,14 +7,14 @@ namespace com.norronor
 	/// </summary>
 	public class ParametersEventArgs : EventArgs
 	{
-		private com.norronor.Parameters _parameters;
+		private Parameters _parameters;
 
-		public ParametersEventArgs(com.norronor.Parameters parameters)
+		public ParametersEventArgs(Parameters parameters)
 		{
 			_parameters = parameters;
 		}
 
-		public com.norronor.Parameters Parameters
+		public Parameters Parameters
 		{
 			get
 			{

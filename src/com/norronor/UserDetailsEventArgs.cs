@@ -1,5 +1,4 @@
 using System;
-using com.norronor;
 
 namespace com.norronor
 {
