@@ -895,7 +895,7 @@ public class ZG_Interface : FiniteStateMachine
 
     private void SetHelpButton(MovieClip mc, string text)
     {
-        var mcBalloon = mc.getChildByName<MovieClip>("mcRight");
+        var mcRight = mc.getChildByName<MovieClip>("mcRight");
         var mcCenter = mc.getChildByName<MovieClip>("mcCenter");
         var mcLeft = mc.getChildByName<MovieClip>("mcLeft");
         var tfLabel = mc.getChildByName<TextField>("tfLabel");
@@ -926,7 +926,7 @@ public class ZG_Interface : FiniteStateMachine
 
         mcCenter.scaleX = 1;
         mcCenter.scaleX = (flashWidth - (mcLeft.width * leftMult * 2)) * 0.5f;
-        mcBalloon.x = mcCenter.x + mcCenter.width * 0.5f;
+        mcRight.x = mcCenter.x + mcCenter.width * 0.5f;
         // The left cap overlaps the center piece by 1 px.
         mcLeft.x = mcCenter.x - (mcCenter.width * 0.5f + mcLeft.width) + 1;   // 1 px overlap for flash artifacts
         tfLabel.x = mcLeft.x + mcLeft.width * leftMult;
