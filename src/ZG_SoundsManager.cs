@@ -96,7 +96,7 @@ public class ZG_SoundsManager : MonoBehaviour
 
 	protected bool ingameSoundsEnabled;
 
-	protected ZG_Interface fkInterface;
+	protected ZG_Interface interfaces;
 
 	protected ZG_GameManager gameManager;
 
@@ -411,7 +411,7 @@ public class ZG_SoundsManager : MonoBehaviour
 		this.gameManager = GameObject.FindGameObjectWithTag("GameManagers").GetComponent<ZG_GameManager>();
 		// The interface component is looked up on the object tagged MainCamera here, not on a tag
 		// of its own.
-		this.fkInterface = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<ZG_Interface>();
+		this.interfaces = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<ZG_Interface>();
 	}
 
 	private void Update()
