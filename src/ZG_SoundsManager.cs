@@ -292,14 +292,7 @@ public class ZG_SoundsManager : MonoBehaviour
 
 	private AudioSource GetUnusedEffectSource()
 	{
-		foreach (AudioSource audioSource in this.effectSources)
-		{
-			if (!audioSource.isPlaying)
-			{
-				return audioSource;
-			}
-		}
-		return null;
+		return this.FreeAudioSource(this.effectSources);
 	}
 
 	private void StopAllSources()
